@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+
+namespace FenleVik.Api.Models
+{
+    public enum AccountType
+    {
+        [IgnoreDataMember]
+        Unknown = 0,
+        [EnumMember(Value = "IMPLICIT")]
+        Implicit = 1,
+        [EnumMember(Value = "EXPLICIT")]
+        Explicit = 2
+    }
+}

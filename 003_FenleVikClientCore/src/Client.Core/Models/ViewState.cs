@@ -1,0 +1,10 @@
+namespace FenleVik.Client.Core.Models
+{
+    public enum ViewState
+    {
+        Visible,
+        Empty,
+        Loading,
+        Error
+    }
+}

@@ -1,0 +1,17 @@
+using FenleVik.Client.Core.Utils;
+using Newtonsoft.Json;
+using System.Threading.Tasks;
+
+namespace FenleVik.Client.Core.ViewModels.Base
+{
+    public abstract class InitAsyncViewModel<TParam> : ViewModelBase, IInitViewModel<TParam>
+    {
+        protected abstract Task Initialize(TParam param);
+
+        public async Task Init(string param)
+        {
+            var newParam = JsonConvert.DeserializeObject<TParam>(param);
+            await Initialize(newParam).ConfigureAwait(false);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using FenleVik.Client.Core.Utils;
+using Newtonsoft.Json;
+
+namespace FenleVik.Client.Core.ViewModels.Base
+{
+    public abstract class InitViewModel<TParam> : ViewModelBase, IInitViewModel<TParam>
+    {
+        protected abstract void Initialize(TParam param);
+
+        public void Init(string param)
+        {
+            var newParam = JsonConvert.DeserializeObject<TParam>(param);
+            Initialize(newParam);
+        }
+    }
+}

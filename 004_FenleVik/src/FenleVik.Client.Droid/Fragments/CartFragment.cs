@@ -1,0 +1,132 @@
+using System;
+using Android.Views;
+using FenleVik.Client.Core.ViewModels.Sale;
+using FenleVik.Client.Droid.Fragments;
+using Android.App;
+using MvvmCross.Droid.Shared.Attributes;
+using FenleVik.Client.Core.ViewModels;
+using Android.Widget;
+using FenleVik.Client.Droid.Helpers;
+using MvvmCross.Binding.BindingContext;
+using FenleVik.Core.Services;
+using FenleVik.Core;
+using FenleVik.Client.Droid.Helpers.Extensions;
+using FenleVik.Client.Core.ViewModels.Base;
+using FenleVik.Core.Services.Fiscal.Response;
+using FenleVik.Core.Services.Fiscal;
+using System.Linq.Expressions;
+using FenleVik.Core.Services.Fiscal.SoftJs;
+using MvvmCross.Core.ViewModels;
+using System.Text;
+using FenleVik.Data.FiscalizationActions;
+using static FenleVik.Core.Services.Fiscal.FiscalOperationService;
+
+namespace FenleVik.Client.Droid.Fragments
+{
+    [MvxFragment(typeof(MainViewModel), Resource.Id.pages, true)]
+    [global::Android.Runtime.Register("fenlevik.client.droid.fragments.CartFragment")]
+    public class CartFragment : FragmentBase<CartViewModel>
+    {
+        protected override int MenuPosition { get { return 3; } }
+
+        protected override int TitleId { get { return Resource.String.lbl_cart_title; } }
+
+        protected override int FragmentId { get { return Resource.Layout.CartFragment; } }
+        
+        private BindableProgress progress;
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
+        {
+            View view = base.OnCreateView(inflater, container, savedInstanceState);
+
+            progress = BindableProgress.CreateAutoCancelableFromFragment(this, ViewModel, x => x.IsBusy);
+            progress.SetMessage(Resource.String.lbl_loading_catalog);
+            ViewModel.Error += OnViewModelError;
+
+            return view;
+        }
+        
+        private void OnViewModelError(object sender, CartViewModel.ErrorType error)
+        {
+            AlertDialog.Builder dialog = new AlertDialog.Builder(this.Context);
+            string title = this.Resources.GetString(Resource.String.app_name);
+
+            switch (error)
+            {
+                case CartViewModel.ErrorType.NotEnoughQty:
+                    string message = this.Resources.GetString(Resource.String.error_NotEnoughtTicket);
+                    dialog.SetTitle(title);
+                    dialog.SetMessage(message);
+                    dialog.SetPositiveButton("OK", async (s, args) => 
+                    {
+                        await ViewModel.RefreshCatalog.ExecuteAsync();
+                    });
+                    dialog.Show();
+                    break;
+                case CartViewModel.ErrorType.NotEnoughQtyByZone:
+                    message = this.Resources.GetString(Resource.String.error_NotEnoughtTicket);
+                    dialog.SetTitle(title);
+                    dialog.SetMessage(message);
+                    dialog.SetPositiveButton("OK", async (s, args) => 
+                    {
+                        await ViewModel.RefreshCatalog.ExecuteAsync();
+                    });
+                    dialog.Show();
+                    break;
+                case CartViewModel.ErrorType.ValidityEnded:
+                    message = this.Resources.GetString(Resource.String.error_TicketDeadlinePassed);
+                    dialog.SetTitle(title);
+                    dialog.SetMessage(message);
+                    dialog.SetPositiveButton("OK", async (s, args) => 
+                    {
+                        await ViewModel.RefreshCatalog.ExecuteAsync();
+                    });
+                    dialog.Show();
+                    break;
+                case CartViewModel.ErrorType.TotalQuantityLimitExceeded:
+                    message = this.Resources.GetString(Resource.String.error_ProductMaxSaleNumberReached);
+                    dialog.SetTitle(title);
+                    dialog.SetMessage(message);
+                    dialog.SetPositiveButton("OK", async (s, args) =>
+                    {
+                        await ViewModel.RefreshCatalog.ExecuteAsync();
+                    });
+                    dialog.Show();
+                    break;
+                case CartViewModel.ErrorType.AbsoluteQuantityLimitExceeded:
+                    var formatId = Resource.Plurals.lbl_max_sales_reached;
+                    var product = (Data.Offer.Product)this.ViewModel.ErrorParameters["PRODUCT"];
+                    var max = product.MaxSaleNumberPerCustomer.Value;
+                    message = this.Resources.GetQuantityString(formatId, max, max);
+                    message += " ";
+                    message += product.Name;
+                    dialog.SetTitle(title);
+                    dialog.SetMessage(message);
+                    dialog.SetPositiveButton("OK", async (s, args) =>
+                    {
+                        await ViewModel.RefreshCatalog.ExecuteAsync();
+                    });
+                    dialog.Show();
+                    break;
+                case CartViewModel.ErrorType.NetworkError:
+                    message = this.Resources.GetString(Resource.String.error_NetworkError);
+                    dialog.SetTitle(title);
+                    dialog.SetMessage(message);
+                    dialog.SetPositiveButton("OK", async (s, args) => 
+                    {
+                        await ViewModel.ForceRefreshCatalog.ExecuteAsync();
+                    });
+                    dialog.Show();
+                    break;
+                case CartViewModel.ErrorType.CrashVerifyAffectations:
+                    ErrorNotifier.ShowToast(this.Context, Resource.String.error_gettingProfil, ToastLength.Long);
+                    break;
+                case CartViewModel.ErrorType.CrashRetrieveCatalog:
+                    ErrorNotifier.ShowToast(this.Context, Resource.String.error_unknown, ToastLength.Long);
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(error), error, null);
+            }
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using FenleVik.Client.Core.ViewModels.Tickets;
+using MvvmCross.Platform.WeakSubscription;
+
+namespace FenleVik.Client.Droid.Fragments
+{
+    [Register("fenlevik.client.droid.fragments.UsedTicketFragment")]
+    public class UsedTicketFragment : FragmentBase<UsedTicketDetailsViewModel>
+    {
+        protected override int FragmentId => Resource.Layout.fragment_ticket_details;
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            View view = base.OnCreateView(inflater, container, savedInstanceState);
+
+            // Descarga
+            TextView descarga = view.FindViewById<TextView>(Resource.Id.tv_ticket_detail_downloaded);
+
+            if (!ViewModel.IsMultipleTicket)
+            {
+                descarga.Visibility = ViewStates.Gone;
+            }
+
+            ViewModel.WeakSubscribe(() => ViewModel.IsTicketOutOfDate, (s, e) => OnTicketOutOfDate());
+
+            return view;
+        }
+
+        public void OnTicketOutOfDate()
+        {
+            TextView fueraDeFecha = View.FindViewById<TextView>(Resource.Id.tv_ticket_detail_outofdate);
+            if (ViewModel.IsTicketOutOfDate)
+            {
+                fueraDeFecha.Visibility = ViewStates.Gone;
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace FenleVik.Data
+{
+	public interface ISqlite
+	{
+		SQLiteAsyncConnection GetConnection();
+	}
+}

@@ -1,0 +1,9 @@
+namespace FenleVik.Data.User
+{
+    public enum AccountType
+    {
+        Unknown,
+        Implicit,
+        Explicit
+    }
+}

@@ -1,0 +1,15 @@
+namespace FenleVik.Data.User
+{
+    public enum SignUpError
+    {
+        None,
+        InvalidUUID,
+        UUIDNotFound,
+        CustomerNotFound,
+        DuplicateUsername,
+        DuplicateEmail,
+        MissingParameter,
+        MissingPassword,
+        Unknown
+    }
+}

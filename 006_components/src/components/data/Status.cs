@@ -1,0 +1,15 @@
+namespace FenleVik.Data.Tickets
+{
+    public enum TicketStatus
+    {
+        Idle,
+        Activated,
+        RecentlyUsed,
+        Used,
+        OutOfDate,
+        Expired,
+        Canceled,
+        Blacklisted,
+        RetentionTimeExpired
+    }
+}

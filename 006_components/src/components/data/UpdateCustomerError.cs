@@ -1,0 +1,14 @@
+namespace FenleVik.Data.User
+{
+    public enum UpdateCustomerError
+    {
+        None,
+        CustomerNotFound,
+        DuplicateUsername,
+        DuplicateEmail,
+        MissingParameter,
+        MissingPassword,
+        NetworkError,
+        Unknown
+    }
+}
