@@ -17,6 +17,11 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Customer = FenleVik.Data.User.Customer;
+using AccountType = FenleVik.Data.User.AccountType;
+using Country = FenleVik.Data.Country;
+using Order = FenleVik.Data.Cart.Order;
+using OrderProduct = FenleVik.Data.Cart.OrderProduct;
+using Ticket = FenleVik.Data.Tickets.Ticket;
 
 // ReSharper disable once CheckNamespace
 

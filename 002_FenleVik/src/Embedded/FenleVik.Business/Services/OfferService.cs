@@ -12,6 +12,9 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Profile = FenleVik.Data.Offer.Profile;
+using CatalogEntry = FenleVik.Api.Models.CatalogEntry;
+using Category = FenleVik.Data.Offer.Category;
+using Product = FenleVik.Data.Offer.Product;
 
 // ReSharper disable once CheckNamespace
 

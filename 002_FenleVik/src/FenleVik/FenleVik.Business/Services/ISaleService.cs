@@ -9,6 +9,7 @@ using FenleVik.Core.Helpers;
 using FenleVik.Data.Cart;
 using FenleVik.Data.Offer;
 using Order = FenleVik.Data.Cart.Order;
+using Product = FenleVik.Data.Offer.Product;
 
 namespace FenleVik.Business.Services
 {

@@ -12,6 +12,7 @@ using FenleVik.Core.Loggers;
 using FenleVik.Data;
 using FenleVik.Data.Tickets;
 using Ticket = FenleVik.Data.Tickets.Ticket;
+using Validation = FenleVik.Data.Tickets.Validation;
 
 namespace FenleVik.Business.Services
 {

@@ -3,7 +3,6 @@ using System.Text;
 using ModernHttpClient;
 using FenleVik.Api.Clients;
 using FenleVik.Api.Extensions;
-using FenleVik.Business.Services.Interfaces;
 using FenleVik.Core.Loggers;
 using Plugin.DeviceInfo;
 using FenleVik.Core.Helpers;
@@ -55,7 +54,7 @@ namespace FenleVik.Business.Services
             httpClient.AcceptJson();
             httpClient.WithUserAgent(GetUserAgent());
 
-            var api = new FenleVikApi(FenleVikApiBaseAddress, httpClient);
+            var api = new FenleVikApi(System.Environment.GetEnvironmentVariable("FENLEVIK_API") ?? FenleVikApiBaseAddress, httpClient);
 
             return api;
         }

@@ -8,13 +8,13 @@ using FenleVik.Data;
 using FenleVik.Api.Exceptions;
 using FenleVik.Api.Exceptions.Sale;
 using FenleVik.Api.Models;
-using FenleVik.Business.Services.Interfaces;
 using FenleVik.Core.Helpers;
 using FenleVik.Core.Loggers;
 using FenleVik.Data.Cart;
 using FenleVik.Data.Offer;
 using Order = FenleVik.Data.Cart.Order;
 using Product = FenleVik.Data.Offer.Product;
+using OrderProduct = FenleVik.Data.Cart.OrderProduct;
 
 namespace FenleVik.Business.Services
 {

@@ -9,6 +9,7 @@ using FenleVik.Business.Services;
 using FenleVik.Client.Core.ViewModels.Base;
 using MvvmCross.Core.ViewModels;
 using FenleVik.Data.User;
+using Customer = FenleVik.Data.User.Customer;
 
 namespace FenleVik.Client.Core.ViewModels.Sale
 {

@@ -1,4 +1,3 @@
-using FenleVik.Client.Core.Utils;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 

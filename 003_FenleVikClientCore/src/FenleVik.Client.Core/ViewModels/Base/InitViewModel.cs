@@ -1,4 +1,3 @@
-using FenleVik.Client.Core.Utils;
 using Newtonsoft.Json;
 
 namespace FenleVik.Client.Core.ViewModels.Base

@@ -8,6 +8,7 @@ using FenleVik.Data.Offer;
 using FenleVik.Data.Tickets;
 using Newtonsoft.Json;
 using Plugin.Vibrate;
+using Timer = FenleVik.Core.Helpers.Timer;
 
 namespace FenleVik.Client.Core.ViewModels.Tickets
 {

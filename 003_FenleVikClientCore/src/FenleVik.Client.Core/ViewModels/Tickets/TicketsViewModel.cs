@@ -7,15 +7,14 @@ using FenleVik.Api.Exceptions;
 using FenleVik.Api.Exceptions.Ticket;
 using FenleVik.Business.Services;
 using FenleVik.Client.Core.Models;
-using FenleVik.Client.Core.Services;
 using FenleVik.Client.Core.ViewModels.Base;
 using FenleVik.Client.Core.ViewModels.Catalog;
 using FenleVik.Core;
 using FenleVik.Core.Helpers;
-using FenleVik.Core.Models;
 using FenleVik.Data.Offer;
 using FenleVik.Data.Tickets;
 using MvvmCross.Core.ViewModels;
+using Timer = FenleVik.Core.Helpers.Timer;
 
 namespace FenleVik.Client.Core.ViewModels.Tickets
 {

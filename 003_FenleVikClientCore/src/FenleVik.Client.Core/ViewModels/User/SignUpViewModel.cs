@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
-using FenleVik.Core.Data;
 using FenleVik.Core.Extensions;
 using FenleVik.Client.Core.ViewModels.User;
 using MvvmCross.Core.ViewModels;
@@ -11,7 +10,6 @@ using System.Collections.ObjectModel;
 using FenleVik.Data.Offer;
 using FenleVik.Business.Services;
 using FenleVik.Client.Core.ViewModels.Base;
-using FenleVik.Core.Json;
 using FenleVik.Core.Helpers;
 using FenleVik.Data;
 using Plugin.DeviceInfo;
@@ -20,7 +18,6 @@ using FenleVik.Data.User;
 using System.Text.RegularExpressions;
 using FenleVik.Api.Exceptions;
 using FenleVik.Api.Exceptions.Customer;
-using FenleVik.Core.Resources;
 
 namespace FenleVik.Client.Core.ViewModels.User
 {

@@ -18,6 +18,7 @@ using FenleVik.Client.Core.Models;
 using MvvmCross.Plugins.Messenger;
 using FenleVik.Client.Core.ViewModels.Catalog;
 using FenleVik.Data.Offer;
+using Category = FenleVik.Data.Offer.Category;
 
 namespace FenleVik.Client.Core.ViewModels.Sale
 {

@@ -4,7 +4,6 @@ using FenleVik.Client.Core.ViewModels.Base;
 using FenleVik.Client.Core.ViewModels.Sale;
 using FenleVik.Core.Extensions;
 using FenleVik.Core.Helpers;
-using FenleVik.Core.Services;
 using FenleVik.Data.Cart;
 using FenleVik.Data.Offer;
 using MvvmCross.Core.ViewModels;

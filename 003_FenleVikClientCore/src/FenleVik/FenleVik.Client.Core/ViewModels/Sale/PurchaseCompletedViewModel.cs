@@ -3,7 +3,6 @@ using FenleVik.Client.Core.ViewModels.Base;
 using FenleVik.Client.Core.Models;
 using FenleVik.Client.Core.ViewModels.Catalog;
 using FenleVik.Client.Core.ViewModels.Tickets;
-using FenleVik.Client.Core.Utils;
 using MvvmCross.Core.ViewModels;
 using FenleVik.Client.Core.Models.Messages;
 

@@ -3,7 +3,6 @@ using FenleVik.Api.Exceptions.Ticket;
 using FenleVik.Business.Services;
 using FenleVik.Client.Core.Models.Navigation;
 using FenleVik.Client.Core.ViewModels.Base;
-using FenleVik.Core.Services;
 using FenleVik.Data.Offer;
 using FenleVik.Data.Tickets;
 using MvvmCross.Core.ViewModels;
