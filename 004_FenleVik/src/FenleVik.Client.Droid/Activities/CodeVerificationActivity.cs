@@ -50,8 +50,8 @@ namespace FenleVik.Client.Droid.Activities
         {
             base.OnCreate(bundle);
 
-            this.WeakSubscribe(() => ViewModel.Country, (s, e) => UpdatePhoneNumberFormatting());
-            this.WeakSubscribe(() => ViewModel.Phone, (s, e) => UpdatePhoneNumberFormatting());
+            ViewModel.WeakSubscribe(() => ViewModel.Country, (s, e) => UpdatePhoneNumberFormatting());
+            ViewModel.WeakSubscribe(() => ViewModel.Phone, (s, e) => UpdatePhoneNumberFormatting());
 
             UpdatePhoneNumberFormatting();
 

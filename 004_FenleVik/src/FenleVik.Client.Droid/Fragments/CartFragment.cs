@@ -8,18 +8,11 @@ using FenleVik.Client.Core.ViewModels;
 using Android.Widget;
 using FenleVik.Client.Droid.Helpers;
 using MvvmCross.Binding.BindingContext;
-using FenleVik.Core.Services;
 using FenleVik.Core;
-using FenleVik.Client.Droid.Helpers.Extensions;
 using FenleVik.Client.Core.ViewModels.Base;
-using FenleVik.Core.Services.Fiscal.Response;
-using FenleVik.Core.Services.Fiscal;
 using System.Linq.Expressions;
-using FenleVik.Core.Services.Fiscal.SoftJs;
 using MvvmCross.Core.ViewModels;
 using System.Text;
-using FenleVik.Data.FiscalizationActions;
-using static FenleVik.Core.Services.Fiscal.FiscalOperationService;
 
 namespace FenleVik.Client.Droid.Fragments
 {
@@ -95,7 +88,7 @@ namespace FenleVik.Client.Droid.Fragments
                     break;
                 case CartViewModel.ErrorType.AbsoluteQuantityLimitExceeded:
                     var formatId = Resource.Plurals.lbl_max_sales_reached;
-                    var product = (Data.Offer.Product)this.ViewModel.ErrorParameters["PRODUCT"];
+                    var product = (FenleVik.Data.Offer.Product)this.ViewModel.ErrorParameters["PRODUCT"];
                     var max = product.MaxSaleNumberPerCustomer.Value;
                     message = this.Resources.GetQuantityString(formatId, max, max);
                     message += " ";

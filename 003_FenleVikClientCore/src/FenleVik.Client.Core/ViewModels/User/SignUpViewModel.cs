@@ -174,6 +174,8 @@ namespace FenleVik.Client.Core.ViewModels.User
             private set { SetProperty(ref isBusy, value); }
         }
         
+        public bool IsValidatedWereCaptcha { get; set; }
+
         public bool CanSave => CanSaveCommand();
 
         public async Task Init()

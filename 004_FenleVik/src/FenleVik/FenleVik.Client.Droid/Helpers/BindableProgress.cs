@@ -163,9 +163,10 @@ namespace FenleVik.Client.Droid.Helpers
             return progress;
         }
 
-        public void SetMessage(int resId)
+        public BindableProgress SetMessage(int resId)
         {
             Message = context.GetString(resId);
+            return this;
         }
 
         private void OnCanceled()

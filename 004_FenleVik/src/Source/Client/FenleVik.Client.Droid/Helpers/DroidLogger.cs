@@ -2,6 +2,8 @@ using System;
 using System.Runtime.CompilerServices;
 using FenleVik.Core.Loggers;
 using NLog;
+using Logger = NLog.Logger;
+using LogManager = NLog.LogManager;
 
 namespace FenleVik.Client.Droid.Helpers
 {
