@@ -11,6 +11,136 @@ namespace FenleVik.Client.Droid {
 	/// </summary>
 	public partial class Resource {
 		
+		public class Id {
+			
+			public const int Code_Phone = 2131230720;
+			
+			public const int Code_TEXT = 2131230721;
+			
+			public const int content_frame = 2131230722;
+			
+			public const int DisclaimerContentWeb = 2131230723;
+			
+			public const int DisclaimerMainLayout_Error = 2131230724;
+			
+			public const int DisclaimerMainLayout_Loading = 2131230725;
+			
+			public const int DoesNotSaveCard_RadioButton = 2131230726;
+			
+			public const int DoesNotSaveCardExist_Layout = 2131230727;
+			
+			public const int DoesNotSaveResidualAmountTickets_RadioButton = 2131230728;
+			
+			public const int imageView1 = 2131230729;
+			
+			public const int layout_error = 2131230730;
+			
+			public const int layout_loading = 2131230731;
+			
+			public const int LegalTender_ListView = 2131230732;
+			
+			public const int ll_signup_birthdate = 2131230733;
+			
+			public const int loader = 2131230734;
+			
+			public const int LogIn_Error_Label = 2131230735;
+			
+			public const int LogIn_Error_Layout = 2131230736;
+			
+			public const int next = 2131230737;
+			
+			public const int pagerTickets = 2131230738;
+			
+			public const int pages = 2131230739;
+			
+			public const int PaymentMeans_ListView = 2131230740;
+			
+			public const int phone_code = 2131230741;
+			
+			public const int phone_number = 2131230742;
+			
+			public const int progressBar = 2131230743;
+			
+			public const int ProgressBarLayout = 2131230744;
+			
+			public const int ResetPassword_Error = 2131230745;
+			
+			public const int ResetPassword_ErrorLayout = 2131230746;
+			
+			public const int SaveCard_RadioButton = 2131230747;
+			
+			public const int SaveCard_RadioButton2 = 2131230748;
+			
+			public const int SavedCard_Information = 2131230749;
+			
+			public const int SavedCardExist_Layout = 2131230750;
+			
+			public const int SendUsername_Error = 2131230751;
+			
+			public const int SendUsername_ErrorLayout = 2131230752;
+			
+			public const int sign_up_ask_menu_item_skip = 2131230753;
+			
+			public const int signup_confirmar_password = 2131230754;
+			
+			public const int signup_email = 2131230755;
+			
+			public const int signup_last_name = 2131230756;
+			
+			public const int signup_layout_birthdate = 2131230757;
+			
+			public const int signup_name = 2131230758;
+			
+			public const int signup_password = 2131230759;
+			
+			public const int signup_phone = 2131230760;
+			
+			public const int spinProfiles = 2131230761;
+			
+			public const int SplashProgressBar = 2131230762;
+			
+			public const int ticketdetailsactivity_singlemulticard = 2131230763;
+			
+			public const int toolBar = 2131230764;
+			
+			public const int toolbar = 2131230765;
+			
+			public const int tv_ticket_detail_downloaded = 2131230766;
+			
+			public const int tv_ticket_detail_outofdate = 2131230767;
+			
+			public const int txtSignupEmail = 2131230768;
+			
+			public const int txtSignupName = 2131230769;
+			
+			public const int txtSignupSurname = 2131230770;
+			
+			public const int ValidateTicket_Title_Label = 2131230771;
+			
+			public const int ValidateWereCaptchaButton = 2131230772;
+			
+			public const int viewpager = 2131230773;
+			
+			public const int webview = 2131230774;
+			
+			public const int WebView_ErrorLayout = 2131230775;
+			
+			public const int WebView_ErrorText = 2131230776;
+			
+			public const int WebView_LoadingLayout = 2131230777;
+			
+			public const int WebView_LoadingText = 2131230778;
+			
+			public const int WebView_Webview = 2131230779;
+			
+			static Id() {
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id() {
+			}
+		}
+		
 		public class Integer {
 			
 			public const int abc_config_activityDefaultDur = 2131296256;
@@ -295,6 +425,64 @@ namespace FenleVik.Client.Droid {
 			
 			public const int zxingscannerfragmentlayout = 2131427439;
 			
+			public const int AppInitializationActivity = 2131427440;
+			
+			public const int CartFragment = 2131427441;
+			
+			public const int CatalogFragment = 2131427442;
+			
+			public const int Code = 2131427443;
+			
+			public const int Disclaimer = 2131427444;
+			
+			public const int fragment_my_profile = 2131427445;
+			
+			public const int fragment_orders = 2131427446;
+			
+			public const int fragment_ticket_details = 2131427447;
+			
+			public const int fragment_ticket_details_qrcode = 2131427448;
+			
+			public const int fragment_tickets = 2131427449;
+			
+			public const int HomeFragment = 2131427450;
+			
+			public const int LogInView = 2131427451;
+			
+			public const int Main = 2131427452;
+			
+			public const int PaymentMean = 2131427453;
+			
+			public const int PhoneActivation = 2131427454;
+			
+			public const int Products = 2131427455;
+			
+			public const int Profiles = 2131427456;
+			
+			public const int ResetPasswordActivity = 2131427457;
+			
+			public const int Sale_PurchaseCompletedView = 2131427458;
+			
+			public const int SendUsernameActivity = 2131427459;
+			
+			public const int SignUp = 2131427460;
+			
+			public const int SignUpAsk = 2131427461;
+			
+			public const int SplashScreen = 2131427462;
+			
+			public const int TermsOfSale = 2131427463;
+			
+			public const int TicketDetails = 2131427464;
+			
+			public const int TicketDetailsInfoFragment = 2131427465;
+			
+			public const int ValidateTicketCountView = 2131427466;
+			
+			public const int ValidateTicketView = 2131427467;
+			
+			public const int WebViewActivity = 2131427468;
+			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -310,6 +498,8 @@ namespace FenleVik.Client.Droid {
 			public const int toolbar_menu = 2131492865;
 			
 			public const int toolbar_skip = 2131492866;
+			
+			public const int SignUpAsk = 2131492867;
 			
 			static Menu() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -338,6 +528,12 @@ namespace FenleVik.Client.Droid {
 			public const int SignUp_ErrorInvalidPasswordText = 2131623937;
 			
 			public const int ValidateTicketCount_Ask = 2131623938;
+			
+			public const int lbl_max_sales_reached = 2131623939;
+			
+			public const int PlannedTicketsForValidation_Message = 2131623940;
+			
+			public const int SignUp_PasswordRulesDesc = 2131623941;
 			
 			static Plurals() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1000,6 +1196,260 @@ namespace FenleVik.Client.Droid {
 			public const int Warning = 2131689741;
 			
 			public const int Yes = 2131689742;
+			
+			public const int AccessEnter_ImplicitAccessNotEnabled = 2131689798;
+			
+			public const int APP_GenericError = 2131689799;
+			
+			public const int app_name = 2131689800;
+			
+			public const int CheckOldUser_AttemptingLoginMessage = 2131689801;
+			
+			public const int CheckOldUser_InitStoreConfigurationErrorMessage = 2131689802;
+			
+			public const int CodeVerification_ErrorMessage = 2131689803;
+			
+			public const int CodeVerification_ErrorMessageCodeExpired = 2131689804;
+			
+			public const int CodeVerification_ErrorMessageCodeRequestBlacklisted = 2131689805;
+			
+			public const int CodeVerification_ErrorMessageMaxCodesExceeded = 2131689806;
+			
+			public const int CodeVerification_ErrorMessageMaxPvLoginsExceeded = 2131689807;
+			
+			public const int CodeVerification_WaitForRequest = 2131689808;
+			
+			public const int CodeVerification_WaitForValidation = 2131689809;
+			
+			public const int Common_Error_General = 2131689810;
+			
+			public const int Common_Error_Network = 2131689811;
+			
+			public const int Common_OK = 2131689812;
+			
+			public const int Common_Success_Title = 2131689813;
+			
+			public const int Common_Title_Loading = 2131689814;
+			
+			public const int EnterDni_ErrorDialogTitle = 2131689815;
+			
+			public const int error = 2131689816;
+			
+			public const int Error_AccessDenied_Message = 2131689817;
+			
+			public const int Error_AccessDenied_Title = 2131689818;
+			
+			public const int Error_Default = 2131689819;
+			
+			public const int error_gettingProfil = 2131689820;
+			
+			public const int Error_InvalidCode = 2131689821;
+			
+			public const int Error_InvalidEmail = 2131689822;
+			
+			public const int Error_InvalidPassword = 2131689823;
+			
+			public const int Error_InvalidPhoneNumber = 2131689824;
+			
+			public const int error_invalidTicketProductSelected = 2131689825;
+			
+			public const int Error_LoggingOut = 2131689826;
+			
+			public const int Error_NetworkConnectionMissing = 2131689827;
+			
+			public const int Error_NetworkConnectionMissing_Title = 2131689828;
+			
+			public const int error_NetworkError = 2131689829;
+			
+			public const int Error_NoCodeEntered = 2131689830;
+			
+			public const int Error_NoInternet = 2131689831;
+			
+			public const int Error_NoPasswordEntered = 2131689832;
+			
+			public const int Error_NoPhoneNumberEntered = 2131689833;
+			
+			public const int error_NotEnoughtTicket = 2131689834;
+			
+			public const int Error_PaymentPageLoading = 2131689835;
+			
+			public const int Error_PhoneNumberNotFound = 2131689836;
+			
+			public const int Error_PreviousDayTicket = 2131689837;
+			
+			public const int error_ProductMaxSaleNumberReached = 2131689838;
+			
+			public const int error_productValidationEnded = 2131689839;
+			
+			public const int error_RFIDValidation = 2131689840;
+			
+			public const int Error_TicketAlreadyValidated = 2131689841;
+			
+			public const int error_TicketDeadlinePassed = 2131689842;
+			
+			public const int Error_TicketExpired = 2131689843;
+			
+			public const int error_ticketValidationDenied = 2131689844;
+			
+			public const int error_ticketValidationEnded = 2131689845;
+			
+			public const int Error_Title = 2131689846;
+			
+			public const int error_unknown = 2131689847;
+			
+			public const int Error_WrongDevice = 2131689848;
+			
+			public const int Error_WrongTicketType = 2131689849;
+			
+			public const int ErrorType_GenericError = 2131689850;
+			
+			public const int ErrorType_NotConnected = 2131689851;
+			
+			public const int lbl_cart_title = 2131689852;
+			
+			public const int lbl_catalog_title = 2131689853;
+			
+			public const int lbl_expired_on_ = 2131689854;
+			
+			public const int lbl_home_title = 2131689855;
+			
+			public const int lbl_loading_catalog = 2131689856;
+			
+			public const int lbl_no_catalog = 2131689857;
+			
+			public const int lbl_no_catalog_message = 2131689858;
+			
+			public const int lbl_ticket_details_product_end = 2131689859;
+			
+			public const int lbl_ticket_details_time_below_30 = 2131689860;
+			
+			public const int lbl_ticket_details_time_end = 2131689861;
+			
+			public const int lbl_ticket_details_time_not_valid = 2131689862;
+			
+			public const int lbl_ticket_validated_on = 2131689863;
+			
+			public const int lbl_time_remaining = 2131689864;
+			
+			public const int LoginView_AccountLocked_Message = 2131689865;
+			
+			public const int LoginView_LoginInProgress_Message = 2131689866;
+			
+			public const int LoginView_WrongLogin_Message = 2131689867;
+			
+			public const int LoginView_WrongPassword_Message = 2131689868;
+			
+			public const int menu_my_account = 2131689869;
+			
+			public const int menu_orders = 2131689870;
+			
+			public const int MobilityScript_NotRegisterParticipant = 2131689871;
+			
+			public const int NewOrderError_Title = 2131689872;
+			
+			public const int nss1_archive = 2131689873;
+			
+			public const int nss1_order_description = 2131689874;
+			
+			public const int nuts1_error_email = 2131689875;
+			
+			public const int nuts1_error_email_format = 2131689876;
+			
+			public const int nuts1_error_email_invalid = 2131689877;
+			
+			public const int nuts1_error_email_missing_character = 2131689878;
+			
+			public const int nuts1_error_invalid_name = 2131689879;
+			
+			public const int nuts1_error_invalid_surname = 2131689880;
+			
+			public const int nuts1_error_name = 2131689881;
+			
+			public const int nuts1_error_report_problem = 2131689882;
+			
+			public const int nuts1_error_signup = 2131689883;
+			
+			public const int nuts1_error_signup_info = 2131689884;
+			
+			public const int nuts1_error_surname = 2131689885;
+			
+			public const int nuts1_mytickets = 2131689886;
+			
+			public const int OK = 2131689887;
+			
+			public const int PaiementIncomplete_text = 2131689888;
+			
+			public const int PasswordExpiredMessage_Label = 2131689889;
+			
+			public const int PasswordExpiredTitle_Label = 2131689890;
+			
+			public const int Payment_LoadingMessage1 = 2131689891;
+			
+			public const int PendingTransactionCompleted_Title = 2131689892;
+			
+			public const int PleaseWait = 2131689893;
+			
+			public const int PleaseWaitView_Text = 2131689894;
+			
+			public const int PurchaseConfirmation_Message = 2131689895;
+			
+			public const int PurchaseConfirmation_Title = 2131689896;
+			
+			public const int ResidualAmountTransactionCompleted_Title = 2131689897;
+			
+			public const int SignUp_ErrorEmailIncorrect = 2131689898;
+			
+			public const int SignUp_ErrorEmailInUse = 2131689899;
+			
+			public const int SignUp_ErrorEmailRequired = 2131689900;
+			
+			public const int SignUp_ErrorPasswordConfirmation = 2131689901;
+			
+			public const int SignUp_ErrorPasswordConfirmationRequired = 2131689902;
+			
+			public const int SignUp_ErrorPasswordRequired = 2131689903;
+			
+			public const int SignUp_ErrorPasswordSize = 2131689904;
+			
+			public const int SignUp_ErrorPhoneIncorrect = 2131689905;
+			
+			public const int SignUp_ErrorPhoneInUse = 2131689906;
+			
+			public const int SignUp_ErrorPhoneRequired = 2131689907;
+			
+			public const int SignUp_ErrorPrivacyPolicyNotAccepted = 2131689908;
+			
+			public const int SignUp_ErrorTermsAndConditionsNotAccepted = 2131689909;
+			
+			public const int SignUp_ErrorUserLastNameRequired = 2131689910;
+			
+			public const int SignUp_ErrorUserNameRequired = 2131689911;
+			
+			public const int SignUp_PasswordRulesTitle = 2131689912;
+			
+			public const int SignUp_WrongImplicitData = 2131689913;
+			
+			public const int ticket_status_autoEnded = 2131689914;
+			
+			public const int ticket_status_enabled = 2131689915;
+			
+			public const int ticket_status_expired = 2131689916;
+			
+			public const int ticket_status_registered = 2131689917;
+			
+			public const int ticket_status_running = 2131689918;
+			
+			public const int ticket_status_useExpired = 2131689919;
+			
+			public const int TicketDetails_LoadingMessage = 2131689920;
+			
+			public const int TransactionCompleted_Title = 2131689921;
+			
+			public const int WarningCard_Title = 2131689922;
+			
+			public const int WarningCardDelete_Message = 2131689923;
+			
+			public const int WarningCardOverwrite_Message = 2131689924;
 			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
