@@ -9,6 +9,10 @@ namespace FenleVik.Api.Models
         [EnumMember(Value = "IMPLICIT")]
         Implicit = 1,
         [EnumMember(Value = "EXPLICIT")]
-        Explicit = 2
+        Explicit = 2,
+
+        Legacy = Unknown,
+        Individual = Explicit,
+        Administrator = Implicit
     }
 }

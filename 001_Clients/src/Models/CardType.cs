@@ -11,6 +11,9 @@ namespace FenleVik.Api.Models
         [EnumMember(Value = "EUROCARD_MASTERCARD")]
         Mastercard = 2,
         [EnumMember(Value = "NONE")]
-        None = 3
+        None = 3,
+
+        CB = CarteBleue,
+        MasterCard = Mastercard
     }
 }

@@ -1,0 +1,9 @@
+using System;
+
+namespace FenleVik.Api.Models
+{
+    public class CatalogLastModified
+    {
+        public DateTime LastModificationDate { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace FenleVik.Api.Models
+{
+    public class CheckResponse
+    {
+    }
+}
