@@ -4,6 +4,12 @@ namespace FenleVik.Data.User
     {
         Unknown,
         Implicit,
-        Explicit
+        Explicit,
+
+        Public = Implicit,
+        Person = Explicit,
+        Legacy = Unknown,
+        Individual = Explicit,
+        Administrator = Implicit
     }
 }

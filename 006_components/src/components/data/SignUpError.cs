@@ -10,6 +10,15 @@ namespace FenleVik.Data.User
         DuplicateEmail,
         MissingParameter,
         MissingPassword,
-        Unknown
+        Unknown,
+
+        NO_ERROR = None,
+        INVALID_UUID = InvalidUUID,
+        UNKNOWN_UUID = UUIDNotFound,
+        FORM_INVALID = MissingParameter,
+        PASSWORD_MISSING = MissingPassword,
+        PSEUDO_ALREADY_EXIST = DuplicateUsername,
+        EMAIL_ALREADY_EXIST = DuplicateEmail,
+        UNKNOWN_ERR = Unknown
     }
 }

@@ -10,6 +10,34 @@ namespace FenleVik.Data.Tickets
         Expired,
         Canceled,
         Blacklisted,
-        RetentionTimeExpired
+        RetentionTimeExpired,
+        ReadyNotActivable,
+        ValidationInProgress,
+
+        // Bought, never validated
+        Generated = Idle,
+        New = Idle,
+        Purchased = Idle,
+        // Can be validated (again)
+        Activable = Activated,
+        Paused = Activated,
+        // Just validated, may be validated again
+        PartiallyUsed = RecentlyUsed,
+        Resumed = RecentlyUsed,
+        ValidationInProgressUnusedTicket = RecentlyUsed,
+        ValidationInClientConnNeeded = RecentlyUsed,
+        // Journey running, no validation left
+        Terminated = Used,
+        ValidationOk = Used,
+        // Journey over
+        OutOfTime = OutOfDate,
+        Exhausted = OutOfDate,
+        Unavailable = OutOfDate,
+        CanceledByCustomer = Canceled,
+        BlackListed = Blacklisted,
+        Blocked = Blacklisted,
+        // Past the retention time: no longer shown
+        UserDeleted = RetentionTimeExpired,
+        Removed = RetentionTimeExpired
     }
 }

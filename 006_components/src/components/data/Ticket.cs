@@ -11,7 +11,16 @@ namespace FenleVik.Data.Tickets
             SingleSliding,
             MultipleSliding,
             FixedDuration,
-            Calendar
+            Calendar,
+            Undetermined,
+
+            TimeTicket = SingleSliding,
+            TokenTicket = MultipleSliding,
+            Multiple = MultipleSliding,
+            PackMuseum = MultipleSliding,
+            Unlimited = MultipleSliding,
+            DateTicket = FixedDuration,
+            Season = FixedDuration
         }
 
         [PrimaryKey, Column("_id")]

@@ -9,6 +9,13 @@ namespace FenleVik.Data.User
         MissingParameter,
         MissingPassword,
         NetworkError,
-        Unknown
+        Unknown,
+        AccessDeniedException,
+
+        NetworkException = NetworkError,
+        UserNotFound = CustomerNotFound,
+        UserNameAlreadyExists = DuplicateUsername,
+        EmailAlreadyExists = DuplicateEmail,
+        MissingParameterException = MissingParameter
     }
 }

@@ -3,7 +3,6 @@ using System;
 using FenleVik.Data.Tickets;
 using FenleVik.Core.Extensions;
 using System.Linq;
-using FenleVik.Api.Tickets;
 using FenleVik.Core.Helpers;
 using PCLStorage;
 using System.Net.Http;

@@ -1,0 +1,37 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using FenleVik.Core.Helpers;
+using FenleVik.Data;
+using SQLite;
+using Xunit;
+
+namespace FenleVik.Tests.Core
+{
+    public class SqliteClientTests
+    {
+        [Fact]
+        public async Task SaveCatalog_ThenQueryByCategoryAndProduct()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".db3");
+            var connection = new SQLiteAsyncConnection(path);
+            try
+            {
+                var db = new SqliteClient(connection);
+                await db.CreateTables();
+                await db.SaveCatalog(Mapper.ToLocal(MapperTests.SampleCatalog()));
+                await db.SaveCatalog(Mapper.ToLocal(MapperTests.SampleCatalog()));
+
+                Assert.Equal(new[] { 10, 11 }, (await db.GetProductsFromCategory(1)).Select(p => p.Id).OrderBy(i => i));
+                Assert.Equal(new[] { 100, 101 }, (await db.GetProfilesFromProduct(10)).Select(p => p.Id).OrderBy(i => i));
+                Assert.Equal(new[] { 101 }, (await db.GetProfilesFromProduct(12)).Select(p => p.Id));
+                Assert.Equal("Tram", (await db.Get<FenleVik.Data.Offer.Category>(2)).Name);
+            }
+            finally
+            {
+                await connection.CloseAsync();
+                System.IO.File.Delete(path);
+            }
+        }
+    }
+}
