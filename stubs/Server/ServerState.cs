@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using FenleVik.Api.Extensions;
@@ -50,8 +49,7 @@ namespace FenleVik.Server
     public partial class ServerState
     {
         /// <summary>The very settings the API clients read and write JSON with.</summary>
-        public static readonly JsonSerializerSettings Json = (JsonSerializerSettings)typeof(HttpExtensions)
-            .GetField("JsonSettings", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        public static readonly JsonSerializerSettings Json = HttpExtensions.JsonSettings;
 
         public ServerData Data { get; } = JsonConvert.DeserializeObject<ServerData>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), Json);
 
