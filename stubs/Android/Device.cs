@@ -47,6 +47,8 @@ namespace Android.App
         public static void Launch(Assembly app)
         {
             AppAssembly = app;
+            // The app's Personal folder exists on a phone.
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.Create);
             var main = SafeTypes(app).First(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Post(() =>
             {

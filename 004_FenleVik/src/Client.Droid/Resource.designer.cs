@@ -103,8 +103,6 @@ namespace FenleVik.Client.Droid {
 			
 			public const int toolBar = 2131230764;
 			
-			public const int toolbar = 2131230765;
-			
 			public const int tv_ticket_detail_downloaded = 2131230766;
 			
 			public const int tv_ticket_detail_outofdate = 2131230767;

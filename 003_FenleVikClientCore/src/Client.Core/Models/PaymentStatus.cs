@@ -5,6 +5,10 @@ namespace FenleVik.Client.Core.Models
         Done,
         Refused,
         Canceled,
-        Wait
+        Wait,
+
+        Ok = Done,
+        Pending = Wait,
+        Error = Refused
     }
 }

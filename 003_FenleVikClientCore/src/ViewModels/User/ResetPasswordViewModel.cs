@@ -191,6 +191,13 @@ namespace FenleVik.Client.Core.ViewModels.User
             CustomerNotFound,
             MultipleCustomersFound,
             InvalidParameter,
+            NoPasswordEntered,
+            NoCodeEntered,
+            InvalidCode,
+            InvalidPassword,
+
+            GeneralError = ResetPassword,
+            NetworkError = Network,
         }
 
         #endregion

@@ -190,6 +190,13 @@ namespace FenleVik.Client.Core.ViewModels.User
             CustomerNotFound,
             MultipleCustomersFound,
             InvalidParameter,
+            NoPhoneNumberEntered,
+            InvalidPhoneNumber,
+
+            GeneralError = SendUsernameFailed,
+            NetworkError = Network,
+            PhoneNumberNotFound = CustomerNotFound,
+            InvalidEmail = InvalidParameter,
         }
 
         #endregion

@@ -17,7 +17,10 @@ namespace FenleVik.Client.Core.ViewModels.User
         public enum ErrorType
         {
             Unknown,
-            Network
+            Network,
+
+            ImplicitAccessNotEnabled = Unknown,
+            WrongStoreConfiguration = Network
         }
 
         #region private

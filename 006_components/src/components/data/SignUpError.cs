@@ -11,6 +11,7 @@ namespace FenleVik.Data.User
         MissingParameter,
         MissingPassword,
         Unknown,
+        WrongSecretCode,
 
         NO_ERROR = None,
         INVALID_UUID = InvalidUUID,
@@ -19,6 +20,11 @@ namespace FenleVik.Data.User
         PASSWORD_MISSING = MissingPassword,
         PSEUDO_ALREADY_EXIST = DuplicateUsername,
         EMAIL_ALREADY_EXIST = DuplicateEmail,
-        UNKNOWN_ERR = Unknown
+        UNKNOWN_ERR = Unknown,
+        Success = None,
+        WrongWcToken = InvalidUUID,
+        WrongCustomerCode = UUIDNotFound,
+        PhoneHasBeenUsed = DuplicateUsername,
+        EmailHasBeenUsed = DuplicateEmail
     }
 }

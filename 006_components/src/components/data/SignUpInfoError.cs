@@ -15,6 +15,11 @@ namespace FenleVik.Data.User
         PasswordDiscrepancy,
         AcceptConditionsNeeded,
         InvalidBirthDate,
+        PhoneIncorrect,
+        PhoneShouldNotBeEmpty,
+        PrivacyPolicyShouldBeAccepted,
+        InvalidEmailFormat,
+        EmailMissingCharacter,
 
         TERMS_NOT_ACCEPTED = AcceptConditionsNeeded,
         PASSWORD_INVALID = InvalidPassword,
@@ -30,6 +35,19 @@ namespace FenleVik.Data.User
         PASSWORDS_DONT_MATCH = PasswordDiscrepancy,
         MailMissing = MissingEmail,
         MailNotValid = InvalidEmail,
-        BirthdateNonValid = InvalidBirthDate
+        BirthdateNonValid = InvalidBirthDate,
+        Success = None,
+        NameShouldNotBeEmpty = MissingFirstName,
+        LastNameShouldNotBeEmpty = MissingLastName,
+        EmailShouldNotBeEmpty = MissingEmail,
+        EmailIncorrect = InvalidEmail,
+        PasswordShouldNotBeEmpty = MissingPassword,
+        ConfirmationPasswordShouldNotBeEmpty = MissingPasswordAgain,
+        PasswordIncorrect = InvalidPassword,
+        ConfirmationPasswordIncorrect = PasswordDiscrepancy,
+        TermsAndConditionsShouldBeAccepted = AcceptConditionsNeeded,
+        InvalidName = MissingFirstName,
+        InvalidSurname = MissingLastName,
+        EmailIndexOutOfRange = MissingEmail
     }
 }

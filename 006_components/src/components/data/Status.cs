@@ -16,23 +16,32 @@ namespace FenleVik.Data.Tickets
 
         // Bought, never validated
         Generated = Idle,
+        Registered = Idle,
+        NotYetValidated = Idle,
         New = Idle,
         Purchased = Idle,
         // Can be validated (again)
         Activable = Activated,
+        Enabled = Activated,
         Paused = Activated,
         // Just validated, may be validated again
         PartiallyUsed = RecentlyUsed,
         Resumed = RecentlyUsed,
         ValidationInProgressUnusedTicket = RecentlyUsed,
         ValidationInClientConnNeeded = RecentlyUsed,
+        Running = RecentlyUsed,
         // Journey running, no validation left
         Terminated = Used,
         ValidationOk = Used,
+        AutoEnded = Used,
+        Validated = Used,
         // Journey over
         OutOfTime = OutOfDate,
         Exhausted = OutOfDate,
         Unavailable = OutOfDate,
+        UseExpired = OutOfDate,
+        DeadlinePassed = OutOfDate,
+        ProductValidityExpired = Expired,
         CanceledByCustomer = Canceled,
         BlackListed = Blacklisted,
         Blocked = Blacklisted,

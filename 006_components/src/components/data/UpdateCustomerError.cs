@@ -11,11 +11,17 @@ namespace FenleVik.Data.User
         NetworkError,
         Unknown,
         AccessDeniedException,
+        InvalidEmailFormat,
+        InvalidName,
+        InvalidSurname,
 
         NetworkException = NetworkError,
         UserNotFound = CustomerNotFound,
         UserNameAlreadyExists = DuplicateUsername,
         EmailAlreadyExists = DuplicateEmail,
-        MissingParameterException = MissingParameter
+        MissingParameterException = MissingParameter,
+        InvalidEmail = DuplicateEmail,
+        SignUpInfoError = MissingParameter,
+        ServerError = AccessDeniedException
     }
 }

@@ -22,6 +22,10 @@ namespace FenleVik.Client.Core.ViewModels.Sale
             Unknown,
             Network,
             Payment,
+
+            DeleteError = Unknown,
+            NoInternet = Network,
+            PaymentIncomplete = Payment,
         }
 
         private readonly ISaleService saleService;

@@ -53,6 +53,15 @@ namespace FenleVik.Client.Core.ViewModels.User
             Blacklisted,
             WrongNumber,
             SmsNotSent,
+            MaxPvLoginsExceeded,
+
+            Connection = Network,
+            Loading = WrongNumber,
+            InvalidCode = WrongCode,
+            CodeRequestExpired = DelayExceeded,
+            MaxCodesExceeded = MaxAttemptsExceeded,
+            CodeRequestBlacklisted = Blacklisted,
+            PvUserNotFound = DeviceNotFound,
         }
         public event EventHandler<ErrorType> Error;
 

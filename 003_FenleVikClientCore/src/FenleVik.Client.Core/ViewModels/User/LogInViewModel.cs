@@ -31,7 +31,14 @@ namespace FenleVik.Client.Core.ViewModels.User
             AuthError,
             OtpError,
             ResetPassword,
-            UsernameError
+            UsernameError,
+            AccountLocked,
+
+            NoInternet = Network,
+            WrongPassword = AuthError,
+            PasswordExpired = OtpError,
+            WrongUsername = UsernameError,
+            WrongAccount = Unknown
         }
 
         public LogInViewModel(ICustomerService customerService)

@@ -35,7 +35,16 @@ namespace FenleVik.Client.Core.ViewModels.Sale
             MaximumSaleNumberPerCustomer,
             Network,
             Payment,
-            Unknown
+            Unknown,
+
+            NotEnoughQty = ProductNotFound,
+            NotEnoughQtyByZone = ProductNotYetOnSale,
+            ValidityEnded = ProductOutOfSale,
+            CrashVerifyAffectations = ProfileNotFound,
+            AbsoluteQuantityLimitExceeded = MaximumSaleNumberReached,
+            TotalQuantityLimitExceeded = MaximumSaleNumberPerCustomer,
+            NetworkError = Network,
+            CrashRetrieveCatalog = Unknown
         }
 
         private readonly ISaleService saleService;

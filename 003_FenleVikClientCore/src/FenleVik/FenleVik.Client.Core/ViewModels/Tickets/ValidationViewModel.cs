@@ -20,7 +20,14 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
             BadStatus,
             NoToken,
             NotEnoughTokens,
-            MaxConnectionsAllowed
+            MaxConnectionsAllowed,
+
+            UnknownError = Unknown,
+            PreviousDayTicket = StartingDate,
+            ExpiredTicket = BadStatus,
+            WrongTicketType = NoToken,
+            TicketValidatedPreviously = NotEnoughTokens,
+            WrongDevice = MaxConnectionsAllowed
         }
 
         private readonly IOfferService offerService;

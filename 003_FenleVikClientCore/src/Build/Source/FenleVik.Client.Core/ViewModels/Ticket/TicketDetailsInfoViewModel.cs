@@ -114,7 +114,13 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
             BadStatus,
             NoToken,
             NotEnoughTokens,
-            MaxConnectionsAllowed
+            MaxConnectionsAllowed,
+
+            InvalidBarcode = StartingDate,
+            TicketValidationEnded = BadStatus,
+            RFIDValidationFailed = NoToken,
+            ProductValidationEnded = NotEnoughTokens,
+            TicketValidationDenied = MaxConnectionsAllowed
         }
     }
 }
