@@ -114,6 +114,7 @@ namespace FenleVik.Client.Droid.Fragments
                 case CartViewModel.ErrorType.CrashVerifyAffectations:
                     ErrorNotifier.ShowToast(this.Context, Resource.String.error_gettingProfil, ToastLength.Long);
                     break;
+                case CartViewModel.ErrorType.Payment:
                 case CartViewModel.ErrorType.CrashRetrieveCatalog:
                     ErrorNotifier.ShowToast(this.Context, Resource.String.error_unknown, ToastLength.Long);
                     break;

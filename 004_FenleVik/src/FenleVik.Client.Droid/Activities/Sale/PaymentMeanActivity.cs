@@ -79,6 +79,8 @@ namespace FenleVik.Client.Droid.Activities.Sale
         {
             switch (errorType)
             {
+                case PaymentMeanViewModel.ErrorType.ProductNotYetOnSale:
+                case PaymentMeanViewModel.ErrorType.ProductOutOfSale:
                 case PaymentMeanViewModel.ErrorType.DeleteError:
                     ErrorNotifier.ShowToast(this, Resource.String.Error_Default, ToastLength.Long);
                     break;

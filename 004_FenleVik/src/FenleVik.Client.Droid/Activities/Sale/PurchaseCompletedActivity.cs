@@ -37,6 +37,7 @@ namespace FenleVik.Client.Droid.Activities.Sale
                 case PaymentStatus.Pending:
                     title = Resource.String.PendingTransactionCompleted_Title;
                     break;
+                case PaymentStatus.Canceled:
                 case PaymentStatus.Error:
                     title = Resource.String.ResidualAmountTransactionCompleted_Title;
                     break;
