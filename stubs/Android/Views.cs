@@ -128,11 +128,6 @@ namespace Android.Views
             if (children.Remove(child)) child.Parent = null;
         }
 
-        public void RemoveAllViews()
-        {
-            foreach (var child in children.ToList()) RemoveView(child);
-        }
-
         internal override View Find(int id) => base.Find(id) ?? children.Select(c => c.Find(id)).FirstOrDefault(v => v != null);
     }
 
