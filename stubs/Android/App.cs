@@ -60,6 +60,8 @@ namespace Android.App
 
         public T FindViewById<T>(int id) where T : View => content?.FindViewById<T>(id);
 
+        internal View Content => content;
+
         public void Finish() => Device.Run(() => Device.Finish(this));
 
         public void RunOnUiThread(Action action) => Device.Run(action);

@@ -1,4 +1,4 @@
-// Stands in for the phone itself: one UI thread with a work queue, the activity stack, open dialogs, and the small driver API (Launch, WaitIdle, Back, Press).
+// Stands in for the phone itself: one UI thread with a work queue, the activity stack, open dialogs, and the small driver API (Launch, WaitIdle, Back, Press, Texts).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -123,6 +123,20 @@ namespace Android.App
             List<Dialog> open;
             lock (Sync) open = Dialogs.ToList();
             return open.AsEnumerable().Reverse().Any(d => d.Press(text));
+        }
+
+        /// <summary>The visible text views of the top activity that hold a text, as "id: text".</summary>
+        public static List<string> Texts() => Invoke(() => Texts(TopActivity?.Content).ToList()).Result;
+
+        private static IEnumerable<string> Texts(Views.View view)
+        {
+            if (view == null || view.Visibility != Views.ViewStates.Visible) yield break;
+            if (view is Widget.TextView text && !string.IsNullOrEmpty(text.Text))
+                yield return $"{(view.Id == -1 ? "-" : Content.Res.Resources.Name("id", view.Id))}: {text.Text}";
+            if (view is Views.ViewGroup group)
+                for (int i = 0; i < group.ChildCount; i++)
+                    foreach (var line in Texts(group.GetChildAt(i)))
+                        yield return line;
         }
 
         internal static void Run(Action action)

@@ -1,7 +1,8 @@
 // Stands in for the person holding the phone: launches the app's MainLauncher activity on the stand-in device,
 // prints each screen shown, and reads the user's actions from standard input, one a line:
-//   set <path> <value> | tap <path> [arg] | press <button text> | back | show | quit
-// <path> is a property path, indexers allowed (Categories[0].Show), on the view model of the view shown last.
+//   set <path> <value> | tap <path> [arg] | press <button text> | back | show [path] | quit
+// <path> is a property path, indexers allowed (Categories[0].Show), on the view model of the view shown last;
+// a tap's <arg> that is such a path passes the item there, as a list's item click does.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -20,9 +21,7 @@ namespace FenleVik.Phone
     {
         public static void Main()
         {
-            Device.Shown += view => Console.WriteLine($"[screen] {Describe(view)}");
-            Device.Launch(typeof(FenleVik.Client.Droid.Setup).Assembly);
-            Device.WaitIdle();
+            Start();
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             {
@@ -37,6 +36,17 @@ namespace FenleVik.Phone
                 Device.WaitIdle();
             }
         }
+
+        /// <summary>Launches the app's MainLauncher activity and prints each screen shown.</summary>
+        public static void Start()
+        {
+            Device.Shown -= PrintShown;
+            Device.Shown += PrintShown;
+            Device.Launch(typeof(FenleVik.Client.Droid.Setup).Assembly);
+            Device.WaitIdle();
+        }
+
+        private static void PrintShown(object view) => Console.WriteLine($"[screen] {Describe(view)}");
 
         /// <summary>The view shown last: the top activity's top fragment, else the top activity.</summary>
         public static object TopView => (object)Device.TopFragment ?? Device.TopActivity;
@@ -62,13 +72,27 @@ namespace FenleVik.Phone
                 case "back":
                     Device.Back();
                     return;
+                case "show" when parts.Length > 1:
+                    var target = Device.Invoke(() => Get(ViewModel, parts[1])).Result;
+                    if (target is IEnumerable list && !(target is string))
+                    {
+                        int i = 0;
+                        foreach (var item in list)
+                            Console.WriteLine($"  [{i++}] " + string.Join(", ", Properties(item).Where(p => !typeof(ICommand).IsAssignableFrom(p.PropertyType)).Select(p => $"{p.Name} = {Format(p.GetValue(item))}")));
+                    }
+                    else
+                        foreach (var p in Properties(target))
+                            Console.WriteLine($"  {p.Name} = {Format(p.GetValue(target))}");
+                    return;
                 case "show":
                     Console.WriteLine($"[screen] {Describe(TopView)}");
-                    foreach (var p in ViewModel?.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0) ?? Enumerable.Empty<PropertyInfo>())
+                    foreach (var p in Properties(ViewModel))
                         Console.WriteLine($"  {p.Name} = {Format(p.GetValue(ViewModel))}");
+                    foreach (var text in Device.Texts())
+                        Console.WriteLine($"  #{text}");
                     return;
                 default:
-                    Console.WriteLine("[phone] commands: set <path> <value>, tap <path> [arg], press <button text>, back, show, quit");
+                    Console.WriteLine("[phone] commands: set <path> <value>, tap <path> [arg], press <button text>, back, show [path], quit");
                     return;
             }
         }
@@ -76,11 +100,15 @@ namespace FenleVik.Phone
         private static async Task Tap(string path, string arg)
         {
             var command = await Device.Invoke(() => Get(ViewModel, path)).ConfigureAwait(false);
+            object item = arg;
+            if (arg != null)
+                try { item = await Device.Invoke(() => Get(ViewModel, arg)).ConfigureAwait(false); }
+                catch (Exception) { item = arg; }
             var task = await Device.Invoke(() =>
             {
                 if (command is IMvxAsyncCommand async)
-                    return async.ExecuteAsync(arg);
-                ((ICommand)command).Execute(arg);
+                    return async.ExecuteAsync(item);
+                ((ICommand)command).Execute(item);
                 return Task.CompletedTask;
             }).ConfigureAwait(false);
             await task.ConfigureAwait(false);
@@ -95,6 +123,9 @@ namespace FenleVik.Phone
             return viewModel == null ? name : $"{name} ({viewModel.GetType().Name})";
         }
 
+        private static PropertyInfo[] Properties(object target) =>
+            target?.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0).ToArray() ?? new PropertyInfo[0];
+
         private static string Format(object value)
         {
             if (value is string || value == null || !(value is IEnumerable items))
@@ -107,7 +138,7 @@ namespace FenleVik.Phone
             foreach (Match m in Regex.Matches(path, @"(\w+)|\[(\d+)\]"))
             {
                 if (m.Groups[1].Success)
-                    target = target.GetType().GetProperty(m.Groups[1].Value).GetValue(target);
+                    target = (target.GetType().GetProperty(m.Groups[1].Value) ?? throw new MissingMemberException(target.GetType().Name, m.Groups[1].Value)).GetValue(target);
                 else
                     target = ((IEnumerable)target).Cast<object>().ElementAt(int.Parse(m.Groups[2].Value));
             }

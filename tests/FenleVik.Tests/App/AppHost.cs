@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using FenleVik.Server;
@@ -8,10 +9,12 @@ using Xunit;
 
 namespace FenleVik.Tests.App
 {
-    /// <summary>The server in-process, a fresh HOME, and the app launched as stubs/Phone launches it.</summary>
+    /// <summary>The server in-process, a fresh HOME, and the app launched and driven as stubs/Phone does; what it prints is kept.</summary>
     public sealed class AppHost : IAsyncDisposable
     {
         private readonly string oldHome = Environment.GetEnvironmentVariable("HOME");
+        private readonly TextWriter oldOut = Console.Out;
+        private readonly StringWriter output = new StringWriter();
 
         public ServerHost Server { get; } = ServerHost.Start("http://127.0.0.1:0");
 
@@ -21,8 +24,8 @@ namespace FenleVik.Tests.App
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("FENLEVIK_API", Server.BaseUrl + "api/");
-            Device.Launch(typeof(FenleVik.Client.Droid.Setup).Assembly);
-            Assert.True(Device.WaitIdle());
+            Console.SetOut(TextWriter.Synchronized(output));
+            Launch();
         }
 
         /// <summary>The view shown last.</summary>
@@ -30,8 +33,38 @@ namespace FenleVik.Tests.App
 
         public static object ViewModel => ((IMvxAndroidView)TopView).ViewModel;
 
+        /// <summary>The code of the last SMS the server sent.</summary>
+        public string SmsCode => Server.State.Otps.Values.Last().Code;
+
+        /// <summary>Starts (or restarts, on the same HOME) the app as stubs/Phone does.</summary>
+        public void Launch()
+        {
+            FenleVik.Phone.Program.Start();
+            Assert.True(Device.WaitIdle());
+        }
+
+        /// <summary>Types the user's lines into stubs/Phone, one by one, and returns what the phone printed meanwhile.</summary>
+        public string Do(params string[] lines)
+        {
+            int start = output.GetStringBuilder().Length;
+            foreach (var line in lines)
+            {
+                FenleVik.Phone.Program.Do(line);
+                Device.WaitIdle();
+            }
+            lock (output) return output.GetStringBuilder().ToString(start, output.GetStringBuilder().Length - start);
+        }
+
+        /// <summary>Activates the phone with the SMS code the server sent, and lands on the sign-up choice.</summary>
+        public void Activate(string number = "612345678")
+        {
+            Do($"set PhoneNumber {number}", "tap Next");
+            Do($"set Code {SmsCode}", "tap Next");
+        }
+
         public async ValueTask DisposeAsync()
         {
+            Console.SetOut(oldOut);
             Environment.SetEnvironmentVariable("HOME", oldHome);
             Environment.SetEnvironmentVariable("FENLEVIK_API", null);
             await Server.DisposeAsync();
