@@ -211,8 +211,12 @@ namespace FenleVik.Server
             .Select(g => new Profile { Id = g.Key, Name = g.First().Name, Description = g.First().Description, DefaultProfile = g.Any(p => p.DefaultProfile == true) })
             .ToList();
 
-        private List<Profile> KnownProfiles(IEnumerable<Profile> wanted) =>
-            wanted?.Select(w => Profiles().FirstOrDefault(p => p.Id == w.Id)).Where(p => p != null).ToList();
+        /// <summary>The known profiles among those wanted; the default fare when none is.</summary>
+        private List<Profile> KnownProfiles(IEnumerable<Profile> wanted)
+        {
+            var known = wanted?.Select(w => Profiles().FirstOrDefault(p => p.Id == w.Id)).Where(p => p != null).ToList();
+            return known?.Count > 0 ? known : Profiles().Where(p => p.DefaultProfile == true).ToList();
+        }
 
         /// <summary>Reset password (new password) or lost account (username), sent by e-mail.</summary>
         public IResult MailTo(Customer body, bool resetPassword)
