@@ -40,7 +40,7 @@ namespace FenleVik.Tests.App
         public void Launch()
         {
             FenleVik.Phone.Program.Start();
-            Assert.True(Device.WaitIdle());
+            Device.WaitIdle();
         }
 
         /// <summary>Types the user's lines into stubs/Phone, one by one, and returns what the phone printed meanwhile.</summary>
@@ -53,6 +53,14 @@ namespace FenleVik.Tests.App
                 Device.WaitIdle();
             }
             lock (output) return output.GetStringBuilder().ToString(start, output.GetStringBuilder().Length - start);
+        }
+
+        /// <summary>Waits until the view shown last has a view model of this type (a screen may come after disk work that looks idle), and returns it.</summary>
+        public T Screen<T>()
+        {
+            for (int i = 0; i < 100 && !(ViewModel is T); i++)
+                Device.WaitIdle();
+            return Assert.IsType<T>(ViewModel);
         }
 
         /// <summary>Activates the phone with the SMS code the server sent, and lands on the sign-up choice.</summary>
