@@ -298,7 +298,8 @@ namespace Android.App
 
             public Request SetDestinationInExternalPublicDir(string dirType, string subPath)
             {
-                Destination = Path.Combine(OS.Environment.GetExternalStoragePublicDirectory(dirType).AbsolutePath, subPath);
+                // As on Android, subPath is an encoded path appended to the folder's URI ("%20" is a space).
+                Destination = Path.Combine(OS.Environment.GetExternalStoragePublicDirectory(dirType).AbsolutePath, System.Uri.UnescapeDataString(subPath));
                 return this;
             }
 

@@ -104,6 +104,8 @@ namespace FenleVik.Client.Droid.Fragments
                 case UpdateCustomerError.InvalidSurname:
                     text = Resources.GetString(Resource.String.nuts1_error_invalid_surname);
                     break;
+                case UpdateCustomerError.NetworkError:
+                case UpdateCustomerError.CustomerNotFound:
                 case UpdateCustomerError.ServerError:
                     text = Resources.GetString(Resource.String.nuts1_error_report_problem);
                     break;

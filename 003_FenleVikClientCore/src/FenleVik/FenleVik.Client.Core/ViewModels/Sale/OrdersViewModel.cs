@@ -76,9 +76,9 @@ namespace FenleVik.Client.Core.ViewModels.Sale
                 order.Date = order.Date.ToLocalTime();
                 var vm = new OrderViewModel(saleService, order);
                 vm.DownloadInvoiceRequest += (s, e) => { OnDownloadInvoiceRequest(e); };
-                vms.OrderBy(x => x.Order.Date).ToList();
                 vms.Add(vm);
             }
+            vms = vms.OrderByDescending(x => x.Order.Date).ToList();
 
             if (!vms.Any())
             {

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Views;
+using FenleVik.Api.Clients;
+using FenleVik.Api.Extensions;
+using FenleVik.Business.Services;
+using FenleVik.Client.Core.ViewModels;
+using FenleVik.Client.Core.ViewModels.Sale;
+using FenleVik.Client.Core.ViewModels.User;
+using FenleVik.Core.Helpers;
+using MvvmCross.Droid.Views;
+using MvvmCross.Platform;
+using Xunit;
+using R = FenleVik.Client.Droid.Resource;
+
+namespace FenleVik.Tests.App
+{
+    [Collection("HOME")]
+    public class AccountPagesTests
+    {
+        /// <summary>Runs a menu entry of the main activity on the UI thread, as the main menu does.</summary>
+        private static void Menu(Action<MainViewModel> show)
+        {
+            Device.Invoke(() => { show((MainViewModel)((IMvxAndroidView)Device.TopActivity).ViewModel); return 0; }).Wait();
+            Device.WaitIdle();
+        }
+
+        /// <summary>Waits (at most 10 s) until the shown view model is ready.</summary>
+        private static T Until<T>(Func<T, bool> ready)
+        {
+            for (int i = 0; i < 100 && !Device.Invoke(() => AppHost.ViewModel is T vm && ready(vm)).Result; i++)
+                Thread.Sleep(100);
+            return Assert.IsAssignableFrom<T>(AppHost.ViewModel);
+        }
+
+        private static ViewStates Visibility(int id) => Device.Invoke(() => Device.TopActivity.FindViewById<View>(id).Visibility).Result;
+
+        [Fact]
+        public async Task Orders_ListTheFreeOrder_AndDownloadItsInvoice()
+        {
+            await using var app = new AppHost();
+            app.Activate();
+            app.Do("tap Skip", "tap ShowCatalog", "tap SubmitCategory Categories[0]", "tap AddToCart Products[2]", "tap Buy", "tap ShowInvoices");
+
+            var order = Until<OrdersViewModel>(vm => vm.Orders.Count > 0).Orders.Single().Order;
+            Assert.Equal(("Welcome ticket", 0.0), (order.Products.Single().ProductName, order.TotalPrice));
+            var seen = app.Do("tap Orders[0].DownloadInvoice");
+
+            var downloads = Path.Combine(Environment.GetEnvironmentVariable("HOME"), "Documents", "sdcard", "Download");
+            var file = Directory.GetFiles(downloads, $"FenleVik - Invoice N{order.Id:000000} (*).pdf").Single();
+            Assert.Contains("[download] " + file, seen);
+            Assert.StartsWith("%PDF", System.IO.File.ReadAllText(file));
+        }
+
+        [Fact]
+        public async Task MyProfile_ShowsEachError_ThenSavesAndRestartsTheSession()
+        {
+            await using var app = new AppHost();
+            var http = new HttpClient();
+            http.AcceptJson();
+            var api = new FenleVikApi(app.Server.BaseUrl + "api/", http);
+            await api.Customer.RequestOtp("other", "33699999999");
+            var uuid = (await api.Customer.ValidateOtp("other", "33699999999", app.Server.State.Otps["33699999999/other"].Code)).Uuid;
+            await api.Customer.SignUp(uuid, new FenleVik.Api.Models.Customer { Username = "bob", Mail = "taken@example.org", Password = "p" });
+            app.Activate();
+            app.Do("tap Skip");
+            Menu(m => m.ShowProfile.Execute(null));
+            Until<MyProfileViewModel>(vm => vm.SignUpInfo.Phone != null && vm.Profiles.Count > 1);
+
+            Assert.Contains("[error] Please enter a valid first name.", app.Do("set SignUpInfo.FirstName ", "tap Save"));
+            Assert.Contains("[error] This e-mail address is not valid.",
+                app.Do("set SignUpInfo.FirstName Ann", "set SignUpInfo.LastName Lee", "set SignUpInfo.Mail ann@example", "tap Save"));
+            Assert.Contains("[dialog] Error | Please check the information you entered.",
+                app.Do("set SignUpInfo.Mail Taken@Example.org", "set SignUpInfo.Birthdate 2999-01-01", "tap Save", "press OK"));
+            Assert.Contains("[error] This e-mail address cannot be used.", app.Do("set SignUpInfo.Birthdate 1990-01-01", "tap Save"));
+
+            var token = AppSettings.AuthToken;
+            var seen = app.Do("set SignUpInfo.Mail Ann@Example.org", "tap ProfileChanged Profiles[1]", "tap Save");
+            Assert.Contains("[screen] AppInitializationActivity", seen);
+            Assert.IsType<HomeViewModel>(AppHost.ViewModel);
+            Assert.NotEqual(token, AppSettings.AuthToken);
+            var saved = await api.Customer.Get(AppSettings.AuthToken);
+            Assert.Equal(("Ann", "ann@example.org", 2), (saved.FirstName, saved.Mail, saved.Profiles.Single().Id));
+            var local = await Mvx.Resolve<ICustomerService>().GetCustomer(localOnly: true);
+            Assert.Equal(2, local.Profiles.Single().Id);
+        }
+
+        [Fact]
+        public async Task DisclaimerAndTermsOfSale_LoadTheirPages_OrShowTheErrorLayout()
+        {
+            await using var app = new AppHost();
+            app.Server.State.Data.Parameters.TermsOfSaleUrl = "pages/none";
+            app.Activate();
+            app.Do("tap Skip");
+
+            Menu(m => m.ShowDisclaimer());
+            Assert.IsType<DisclaimerViewModel>(AppHost.ViewModel);
+            Assert.Equal(app.Server.BaseUrl + "pages/disclaimer", Device.Invoke(() => Device.TopActivity.FindViewById<Android.Webkit.WebView>(R.Id.DisclaimerContentWeb).Url).Result);
+            Assert.Equal((ViewStates.Visible, ViewStates.Gone, ViewStates.Gone),
+                (Visibility(R.Id.DisclaimerContentWeb), Visibility(R.Id.DisclaimerMainLayout_Loading), Visibility(R.Id.DisclaimerMainLayout_Error)));
+
+            app.Do("back");
+            Menu(m => m.ShowProfile.Execute(null));
+            app.Do("tap ShowTermsOfSale");
+            Assert.IsType<TermsOfSaleViewModel>(AppHost.ViewModel);
+            Assert.Equal((ViewStates.Gone, ViewStates.Gone, ViewStates.Visible),
+                (Visibility(R.Id.webview), Visibility(R.Id.layout_loading), Visibility(R.Id.layout_error)));
+        }
+    }
+}
