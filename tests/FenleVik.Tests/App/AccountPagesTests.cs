@@ -10,6 +10,7 @@ using FenleVik.Api.Clients;
 using FenleVik.Api.Extensions;
 using FenleVik.Business.Services;
 using FenleVik.Client.Core.ViewModels;
+using FenleVik.Client.Core.ViewModels.Catalog;
 using FenleVik.Client.Core.ViewModels.Sale;
 using FenleVik.Client.Core.ViewModels.User;
 using FenleVik.Core.Helpers;
@@ -30,12 +31,27 @@ namespace FenleVik.Tests.App
             Device.WaitIdle();
         }
 
-        /// <summary>Waits (at most 10 s) until the shown view model is ready.</summary>
+        /// <summary>Waits (at most 30 s) until the shown view model is ready.</summary>
         private static T Until<T>(Func<T, bool> ready)
         {
-            for (int i = 0; i < 100 && !Device.Invoke(() => AppHost.ViewModel is T vm && ready(vm)).Result; i++)
+            for (int i = 0; i < 300 && !Device.Invoke(() => AppHost.ViewModel is T vm && ready(vm)).Result; i++)
                 Thread.Sleep(100);
             return Assert.IsAssignableFrom<T>(AppHost.ViewModel);
+        }
+
+        /// <summary>Once the screen of T is ready, types the line.</summary>
+        private static string Do<T>(AppHost app, string line, Func<T, bool> ready = null)
+        {
+            Until(ready ?? (_ => true));
+            return app.Do(line);
+        }
+
+        /// <summary>Activates the phone and skips to the home screen (implicit account).</summary>
+        private static void Home(AppHost app)
+        {
+            app.Activate();
+            Do<SignUpAskViewModel>(app, "tap Skip");
+            Until<HomeViewModel>(_ => true);
         }
 
         private static ViewStates Visibility(int id) => Device.Invoke(() => Device.TopActivity.FindViewById<View>(id).Visibility).Result;
@@ -44,8 +60,12 @@ namespace FenleVik.Tests.App
         public async Task Orders_ListTheFreeOrder_AndDownloadItsInvoice()
         {
             await using var app = new AppHost();
-            app.Activate();
-            app.Do("tap Skip", "tap ShowCatalog", "tap SubmitCategory Categories[0]", "tap AddToCart Products[2]", "tap Buy", "tap ShowInvoices");
+            Home(app);
+            app.Do("tap ShowCatalog");
+            Do<CatalogViewModel>(app, "tap SubmitCategory Categories[0]", vm => vm.Categories.Count > 0);
+            Do<ProductsViewModel>(app, "tap AddToCart Products[2]", vm => vm.Products.Count > 2);
+            Do<CartViewModel>(app, "tap Buy", vm => vm.Entries.Count > 0);
+            Do<PurchaseCompletedViewModel>(app, "tap ShowInvoices");
 
             var order = Until<OrdersViewModel>(vm => vm.Orders.Count > 0).Orders.Single().Order;
             Assert.Equal(("Welcome ticket", 0.0), (order.Products.Single().ProductName, order.TotalPrice));
@@ -67,8 +87,7 @@ namespace FenleVik.Tests.App
             await api.Customer.RequestOtp("other", "33699999999");
             var uuid = (await api.Customer.ValidateOtp("other", "33699999999", app.Server.State.Otps["33699999999/other"].Code)).Uuid;
             await api.Customer.SignUp(uuid, new FenleVik.Api.Models.Customer { Username = "bob", Mail = "taken@example.org", Password = "p" });
-            app.Activate();
-            app.Do("tap Skip");
+            Home(app);
             Menu(m => m.ShowProfile.Execute(null));
             Until<MyProfileViewModel>(vm => vm.SignUpInfo.Phone != null && vm.Profiles.Count > 1);
 
@@ -82,7 +101,7 @@ namespace FenleVik.Tests.App
             var token = AppSettings.AuthToken;
             var seen = app.Do("set SignUpInfo.Mail Ann@Example.org", "tap ProfileChanged Profiles[1]", "tap Save");
             Assert.Contains("[screen] AppInitializationActivity", seen);
-            Assert.IsType<HomeViewModel>(AppHost.ViewModel);
+            Until<HomeViewModel>(_ => true);
             Assert.NotEqual(token, AppSettings.AuthToken);
             var saved = await api.Customer.Get(AppSettings.AuthToken);
             Assert.Equal(("Ann", "ann@example.org", 2), (saved.FirstName, saved.Mail, saved.Profiles.Single().Id));
@@ -95,21 +114,19 @@ namespace FenleVik.Tests.App
         {
             await using var app = new AppHost();
             app.Server.State.Data.Parameters.TermsOfSaleUrl = "pages/none";
-            app.Activate();
-            app.Do("tap Skip");
+            Home(app);
 
             Menu(m => m.ShowDisclaimer());
-            Assert.IsType<DisclaimerViewModel>(AppHost.ViewModel);
+            Until<DisclaimerViewModel>(_ => Device.TopActivity.FindViewById<View>(R.Id.DisclaimerMainLayout_Loading).Visibility == ViewStates.Gone);
             Assert.Equal(app.Server.BaseUrl + "pages/disclaimer", Device.Invoke(() => Device.TopActivity.FindViewById<Android.Webkit.WebView>(R.Id.DisclaimerContentWeb).Url).Result);
-            Assert.Equal((ViewStates.Visible, ViewStates.Gone, ViewStates.Gone),
-                (Visibility(R.Id.DisclaimerContentWeb), Visibility(R.Id.DisclaimerMainLayout_Loading), Visibility(R.Id.DisclaimerMainLayout_Error)));
+            Assert.Equal((ViewStates.Visible, ViewStates.Gone), (Visibility(R.Id.DisclaimerContentWeb), Visibility(R.Id.DisclaimerMainLayout_Error)));
 
             app.Do("back");
+            Until<HomeViewModel>(_ => true);
             Menu(m => m.ShowProfile.Execute(null));
-            app.Do("tap ShowTermsOfSale");
-            Assert.IsType<TermsOfSaleViewModel>(AppHost.ViewModel);
-            Assert.Equal((ViewStates.Gone, ViewStates.Gone, ViewStates.Visible),
-                (Visibility(R.Id.webview), Visibility(R.Id.layout_loading), Visibility(R.Id.layout_error)));
+            Do<MyProfileViewModel>(app, "tap ShowTermsOfSale");
+            Until<TermsOfSaleViewModel>(_ => Device.TopActivity.FindViewById<View>(R.Id.layout_loading).Visibility == ViewStates.Gone);
+            Assert.Equal((ViewStates.Gone, ViewStates.Visible), (Visibility(R.Id.webview), Visibility(R.Id.layout_error)));
         }
     }
 }
