@@ -128,6 +128,9 @@ namespace Android.App
         /// <summary>The visible text views of the top activity that hold a text, as "id: text".</summary>
         public static List<string> Texts() => Invoke(() => Texts(TopActivity?.Content).ToList()).Result;
 
+        /// <summary>Taps the item with this title in the top activity's navigation menu.</summary>
+        public static bool Menu(string title) => Invoke(() => Support.Design.Widget.NavigationView.In(TopActivity?.Content).Any(n => n.Select(title))).Result;
+
         private static IEnumerable<string> Texts(Views.View view)
         {
             if (view == null || view.Visibility != Views.ViewStates.Visible) yield break;

@@ -144,13 +144,19 @@ namespace Android.Views
     public interface IMenu
     {
         IList<IMenuItem> Items { get; }
+
+        IMenuItem GetItem(int index);
     }
 
     internal class Menu : IMenu, IMenuItem
     {
         public int ItemId { get; set; }
 
+        public string Title { get; set; }
+
         public IList<IMenuItem> Items { get; } = new List<IMenuItem>();
+
+        public IMenuItem GetItem(int index) => Items[index];
     }
 
     public class MenuInflater : Java.Lang.Object
@@ -159,7 +165,7 @@ namespace Android.Views
         public void Inflate(int menuRes, IMenu menu)
         {
             foreach (var item in Content.Res.Resources.Xml("menu", "menu", menuRes).Descendants().Where(e => e.Name.LocalName == "item"))
-                menu.Items.Add(new Menu { ItemId = LayoutInflation.IdOf(LayoutInflation.Attr(item, "id")) });
+                menu.Items.Add(new Menu { ItemId = LayoutInflation.IdOf(LayoutInflation.Attr(item, "id")), Title = Content.Res.Resources.Text(LayoutInflation.Attr(item, "title")) });
         }
     }
 

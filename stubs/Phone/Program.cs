@@ -1,6 +1,6 @@
 // Stands in for the person holding the phone: launches the app's MainLauncher activity on the stand-in device,
 // prints each screen shown, and reads the user's actions from standard input, one a line:
-//   set <path> <value> | tap <path> [arg] | press <button text> | back | show [path] | quit
+//   set <path> <value> | tap <path> [arg] | press <button text> | menu <item text> | back | show [path] | quit
 // <path> is a property path, indexers allowed (Categories[0].Show), on the view model of the view shown last;
 // a tap's <arg> that is such a path passes the item there, as a list's item click does.
 using System;
@@ -69,6 +69,9 @@ namespace FenleVik.Phone
                 case "press":
                     if (!Device.Press(line.Substring(6).Trim())) Console.WriteLine("[phone] no such button");
                     return;
+                case "menu":
+                    if (!Device.Menu(line.Substring(5).Trim())) Console.WriteLine("[phone] no such menu item");
+                    return;
                 case "back":
                     Device.Back();
                     return;
@@ -92,7 +95,7 @@ namespace FenleVik.Phone
                         Console.WriteLine($"  #{text}");
                     return;
                 default:
-                    Console.WriteLine("[phone] commands: set <path> <value>, tap <path> [arg], press <button text>, back, show [path], quit");
+                    Console.WriteLine("[phone] commands: set <path> <value>, tap <path> [arg], press <button text>, menu <item text>, back, show [path], quit");
                     return;
             }
         }

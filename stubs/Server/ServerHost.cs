@@ -1,6 +1,7 @@
 // Stand-in for the ticketing backend: the HTTP routes of every call the app's REST clients make, under /api/, on ASP.NET Core.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -44,6 +45,7 @@ namespace FenleVik.Server
             var builder = WebApplication.CreateBuilder(args);
             builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
             var app = builder.Build();
+            if (app.Configuration["TokenLifetime"] is string lifetime) s.TokenLifetime = TimeSpan.Parse(lifetime, CultureInfo.InvariantCulture);
             var api = app.MapGroup("/api");
 
             app.MapGet("/pages/{name}", (string name) => s.Data.Pages.TryGetValue(name, out var html) ? Results.Content(html, "text/html") : Results.NotFound());

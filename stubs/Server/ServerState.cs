@@ -53,6 +53,9 @@ namespace FenleVik.Server
 
         public ServerData Data { get; } = JsonConvert.DeserializeObject<ServerData>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")), Json);
 
+        /// <summary>How long a token is known after it is issued (--TokenLifetime hh:mm:ss on the command line).</summary>
+        public TimeSpan TokenLifetime { get; set; } = TimeSpan.FromDays(30);
+
         /// <summary>Billing stand-in: payments are refused unless this is set.</summary>
         public bool PaymentAnswersPaid { get; set; }
 
@@ -61,7 +64,7 @@ namespace FenleVik.Server
 
         private readonly Dictionary<string, string> devices = new Dictionary<string, string>();
         private readonly List<Account> accounts = new List<Account>();
-        private readonly Dictionary<string, Account> tokens = new Dictionary<string, Account>();
+        private readonly Dictionary<string, (Account Account, DateTime Issued)> tokens = new Dictionary<string, (Account, DateTime)>();
         private int lastId;
 
         private Parameters P => Data.Parameters;
@@ -83,7 +86,7 @@ namespace FenleVik.Server
         public IResult Authed(HttpRequest r, Func<Account, IResult> f)
         {
             lock (this)
-                return tokens.TryGetValue(r.Headers["X-Auth-Token"].ToString(), out var a) ? f(a) : Error(401, 401, "Missing or unknown token");
+                return Known(r, out var a) ? f(a) : Error(401, 401, "Missing or unknown token");
         }
 
         public IResult GetParameters(string root)
@@ -251,14 +254,23 @@ namespace FenleVik.Server
             return account == null ? Error(401, 401, "Bad username or password") : Ok(new { token = NewToken(account) });
         }
 
-        public IResult Refresh(HttpRequest r) => tokens.TryGetValue(r.Headers["X-Auth-Token"].ToString(), out var a)
+        public IResult Refresh(HttpRequest r) => Known(r, out var a)
             ? Ok(new { token = NewToken(a) })
             : Error(400, 400, "Missing or unknown token");
+
+        /// <summary>The account of the request's token; a token past its lifetime is forgotten.</summary>
+        private bool Known(HttpRequest r, out Account a)
+        {
+            var token = r.Headers["X-Auth-Token"].ToString();
+            a = tokens.TryGetValue(token, out var t) && DateTime.UtcNow - t.Issued < TokenLifetime ? t.Account : null;
+            if (a == null) tokens.Remove(token);
+            return a != null;
+        }
 
         private string NewToken(Account a)
         {
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(20));
-            tokens[token] = a;
+            tokens[token] = (a, DateTime.UtcNow);
             return token;
         }
     }

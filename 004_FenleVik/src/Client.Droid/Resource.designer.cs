@@ -131,6 +131,36 @@ namespace FenleVik.Client.Droid {
 			
 			public const int WebView_Webview = 2131230779;
 			
+			public const int nav_view = 2131712000;
+			
+			public const int nav_header_name = 2131712001;
+			
+			public const int nav_header_profile = 2131712002;
+			
+			public const int nav_header_tickets = 2131712003;
+			
+			public const int nav_header_cart = 2131712004;
+			
+			public const int nav_home = 2131712005;
+			
+			public const int nav_tickets = 2131712006;
+			
+			public const int nav_catalog = 2131712007;
+			
+			public const int nav_cart = 2131712008;
+			
+			public const int nav_profile = 2131712009;
+			
+			public const int nav_orders = 2131712010;
+			
+			public const int nav_disclaimer = 2131712011;
+			
+			public const int nav_logout = 2131712012;
+			
+			public const int nav_login = 2131712013;
+			
+			public const int nav_logout_now = 2131712014;
+			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -481,6 +511,8 @@ namespace FenleVik.Client.Droid {
 			
 			public const int WebViewActivity = 2131427468;
 			
+			public const int Logout = 2131712100;
+			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -532,6 +564,10 @@ namespace FenleVik.Client.Droid {
 			public const int PlannedTicketsForValidation_Message = 2131623940;
 			
 			public const int SignUp_PasswordRulesDesc = 2131623941;
+			
+			public const int NavHeader_Tickets = 2131712200;
+			
+			public const int NavHeader_Cart = 2131712201;
 			
 			static Plurals() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1448,6 +1484,10 @@ namespace FenleVik.Client.Droid {
 			public const int WarningCardDelete_Message = 2131689923;
 			
 			public const int WarningCardOverwrite_Message = 2131689924;
+			
+			public const int Menu_LogIn = 2131712300;
+			
+			public const int Menu_LogOutNow = 2131712301;
 			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

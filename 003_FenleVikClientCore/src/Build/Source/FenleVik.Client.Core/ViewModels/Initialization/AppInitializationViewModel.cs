@@ -31,7 +31,10 @@ namespace FenleVik.Client.Core.ViewModels
         public async Task Init()
         {
             await App.InitializeDatabase().ConfigureAwait(false);
-            await RefreshToken().ConfigureAwait(false);
+            if (!await RefreshToken().ConfigureAwait(false))
+            {
+                return;
+            }
             await UpdateParameters().ConfigureAwait(false);
             if (await InitializeCatalog().ConfigureAwait(false))
             {
@@ -57,7 +60,7 @@ namespace FenleVik.Client.Core.ViewModels
             catch (FenleVikApiException) { }
         }
 
-        private async Task RefreshToken()
+        private async Task<bool> RefreshToken()
         {
             try
             {
@@ -67,6 +70,7 @@ namespace FenleVik.Client.Core.ViewModels
             catch (AccessDeniedException)
             {
                NotifyUnauthorizedException();
+               return false;
             }
             catch (FenleVikNetworkException)
             {
@@ -74,6 +78,7 @@ namespace FenleVik.Client.Core.ViewModels
             catch (FenleVikApiException)
             {
             }
+            return true;
         }
 
         private void OnCatalogNotFound()
