@@ -91,7 +91,7 @@ namespace FenleVik.Client.Core.ViewModels
             try
             {
                 await offerService.SynchronizeCatalog().ConfigureAwait(false);
-                return true;
+                return VerifyCachedCatalog();
             }
             catch (FenleVikNetworkException) { }
             catch (FenleVikJsonException) {}
