@@ -1321,6 +1321,8 @@ namespace FenleVik.Client.Droid {
 			
 			public const int error_TicketDeadlinePassed = 2131689842;
 			
+			public const int error_ProductNotYetOnSale = 2131710001;
+			
 			public const int Error_TicketExpired = 2131689843;
 			
 			public const int error_ticketValidationDenied = 2131689844;

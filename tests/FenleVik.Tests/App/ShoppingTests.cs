@@ -182,8 +182,14 @@ namespace FenleVik.Tests.App
             app.Do("back", "tap Entries[0].Profiles[1].Decrease");
             AssertCart(132, "Monthly pass: Full fare ×2");
 
-            app.Server.State.Data.Catalog.SelectMany(c => c.Products).Single(p => p.Id == 5).StopSellingDate = DateTime.UtcNow.AddDays(-1);
+            var monthly = app.Server.State.Data.Catalog.SelectMany(c => c.Products).Single(p => p.Id == 5);
+            var start = monthly.StartSellingDate;
+            monthly.StartSellingDate = DateTime.UtcNow.AddDays(1);
             app.Do("tap Buy");
+            AssertDialog("This product is not on sale yet.");
+            monthly.StartSellingDate = start;
+            monthly.StopSellingDate = DateTime.UtcNow.AddDays(-1);
+            app.Do("back", "tap Buy");
             AssertDialog("This product can no longer be bought.");
 
             app.Do("back", "tap Entries[0].Profiles[0].Decrease", "tap Entries[0].Profiles[0].Decrease");

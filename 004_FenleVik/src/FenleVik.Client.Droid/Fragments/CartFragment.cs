@@ -56,6 +56,16 @@ namespace FenleVik.Client.Droid.Fragments
                     });
                     dialog.Show();
                     break;
+                case CartViewModel.ErrorType.ProductNotYetOnSale:
+                    message = this.Resources.GetString(Resource.String.error_ProductNotYetOnSale);
+                    dialog.SetTitle(title);
+                    dialog.SetMessage(message);
+                    dialog.SetPositiveButton("OK", async (s, args) =>
+                    {
+                        await ViewModel.RefreshCatalog.ExecuteAsync();
+                    });
+                    dialog.Show();
+                    break;
                 case CartViewModel.ErrorType.NotEnoughQtyByZone:
                     message = this.Resources.GetString(Resource.String.error_NotEnoughtTicket);
                     dialog.SetTitle(title);

@@ -36,9 +36,9 @@ namespace FenleVik.Client.Core.ViewModels.Sale
             Network,
             Payment,
             Unknown,
+            NotEnoughQtyByZone,
 
             NotEnoughQty = ProductNotFound,
-            NotEnoughQtyByZone = ProductNotYetOnSale,
             ValidityEnded = ProductOutOfSale,
             CrashVerifyAffectations = ProfileNotFound,
             AbsoluteQuantityLimitExceeded = MaximumSaleNumberReached,
