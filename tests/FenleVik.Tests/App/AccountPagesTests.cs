@@ -24,13 +24,6 @@ namespace FenleVik.Tests.App
     [Collection("HOME")]
     public class AccountPagesTests
     {
-        /// <summary>Runs a menu entry of the main activity on the UI thread, as the main menu does.</summary>
-        private static void Menu(Action<MainViewModel> show)
-        {
-            Device.Invoke(() => { show((MainViewModel)((IMvxAndroidView)Device.TopActivity).ViewModel); return 0; }).Wait();
-            Device.WaitIdle();
-        }
-
         /// <summary>Waits (at most 30 s) until the shown view model is ready.</summary>
         private static T Until<T>(Func<T, bool> ready)
         {
@@ -88,7 +81,7 @@ namespace FenleVik.Tests.App
             var uuid = (await api.Customer.ValidateOtp("other", "33699999999", app.Server.State.Otps["33699999999/other"].Code)).Uuid;
             await api.Customer.SignUp(uuid, new FenleVik.Api.Models.Customer { Username = "bob", Mail = "taken@example.org", Password = "p" });
             Home(app);
-            Menu(m => m.ShowProfile.Execute(null));
+            app.Do("menu My profile");
             Until<MyProfileViewModel>(vm => vm.SignUpInfo.Phone != null && vm.Profiles.Count > 1);
 
             Assert.Contains("[error] Please enter a valid first name.", app.Do("set SignUpInfo.FirstName ", "tap Save"));
@@ -116,14 +109,14 @@ namespace FenleVik.Tests.App
             app.Server.State.Data.Parameters.TermsOfSaleUrl = "pages/none";
             Home(app);
 
-            Menu(m => m.ShowDisclaimer());
+            app.Do("menu Legal notice");
             Until<DisclaimerViewModel>(_ => Device.TopActivity.FindViewById<View>(R.Id.DisclaimerMainLayout_Loading).Visibility == ViewStates.Gone);
             Assert.Equal(app.Server.BaseUrl + "pages/disclaimer", Device.Invoke(() => Device.TopActivity.FindViewById<Android.Webkit.WebView>(R.Id.DisclaimerContentWeb).Url).Result);
             Assert.Equal((ViewStates.Visible, ViewStates.Gone), (Visibility(R.Id.DisclaimerContentWeb), Visibility(R.Id.DisclaimerMainLayout_Error)));
 
             app.Do("back");
             Until<HomeViewModel>(_ => true);
-            Menu(m => m.ShowProfile.Execute(null));
+            app.Do("menu My profile");
             Do<MyProfileViewModel>(app, "tap ShowTermsOfSale");
             Until<TermsOfSaleViewModel>(_ => Device.TopActivity.FindViewById<View>(R.Id.layout_loading).Visibility == ViewStates.Gone);
             Assert.Equal((ViewStates.Gone, ViewStates.Visible), (Visibility(R.Id.webview), Visibility(R.Id.layout_error)));

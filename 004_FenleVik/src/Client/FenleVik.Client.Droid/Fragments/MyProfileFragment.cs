@@ -31,9 +31,9 @@ namespace FenleVik.Client.Droid.Fragments
 
             var myProfile = ViewModel;
 
-            myProfile.WeakSubscribe(() => myProfile.ProfileLoaded, (s, e) => OnCustomerProfileLoaded());
-            myProfile.WeakSubscribe(() => myProfile.UpdateCustomerError, (s, e) => ShowErrorMessage());
-            myProfile.WeakSubscribe(() => myProfile.SignUpInfoError, (s, e) => ShowFormError());
+            ViewModel.WeakSubscribe(() => ViewModel.ProfileLoaded, (s, e) => OnCustomerProfileLoaded());
+            ViewModel.WeakSubscribe(() => ViewModel.UpdateCustomerError, (s, e) => ShowErrorMessage());
+            ViewModel.WeakSubscribe(() => ViewModel.SignUpInfoError, (s, e) => ShowFormError());
 
             var btnSelectBirthdate = view.FindViewById<LinearLayout>(Resource.Id.ll_signup_birthdate);
 
