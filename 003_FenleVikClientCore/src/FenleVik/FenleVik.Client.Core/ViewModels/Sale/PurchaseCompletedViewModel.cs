@@ -64,7 +64,7 @@ namespace FenleVik.Client.Core.ViewModels.Sale
 
         private async Task StayOnPageImpl()
         {
-            ShowViewModel<PurchaseCompletedViewModel>();
+            ShowViewModelParam<PurchaseCompletedViewModel, PaymentStatus>(Status);
         }
 
         private async Task ForceUpdateCatalog()

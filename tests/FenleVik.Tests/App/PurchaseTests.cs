@@ -1,0 +1,104 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using FenleVik.Client.Core.Models;
+using FenleVik.Client.Core.ViewModels;
+using FenleVik.Client.Core.ViewModels.Sale;
+using FenleVik.Client.Core.ViewModels.Tickets;
+using Xunit;
+
+namespace FenleVik.Tests.App
+{
+    [Collection("HOME")]
+    public class PurchaseTests
+    {
+        /// <summary>Waits (a bounded while) for what the app does in the background.</summary>
+        private static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+                Thread.Sleep(300);
+        }
+
+        /// <summary>The implicit account, product i of the first category into the cart, then Buy.</summary>
+        private static void Buy(AppHost app, int product)
+        {
+            app.Activate();
+            app.Do("tap Skip");
+            Until(() => AppHost.ViewModel is HomeViewModel);
+            app.Do("tap ShowCatalog", "tap SubmitCategory Categories[0]", $"tap AddToCart Products[{product}]", "tap Buy");
+        }
+
+        private static void AssertCompleted(PaymentStatus status, string title)
+        {
+            Assert.Equal(status, Assert.IsType<PurchaseCompletedViewModel>(AppHost.ViewModel).Status);
+            Assert.Equal(title, ((Activity)AppHost.TopView).Title);
+        }
+
+        /// <summary>The wallet holds the bought ticket and the cart is empty.</summary>
+        private static void AssertBought(AppHost app)
+        {
+            app.Do("tap ShowTickets");
+            var wallet = Assert.IsType<TicketsViewModel>(AppHost.ViewModel).Wallet;
+            Until(() => wallet.IdleTickets.Count > 0);
+            Assert.Single(wallet.IdleTickets);
+            app.Do("tap ShowCatalog", "tap ShowCart");
+            Assert.True(Assert.IsType<CartViewModel>(AppHost.ViewModel).IsCartEmpty);
+        }
+
+        [Fact]
+        public async Task FreeOrder_IsDoneWithoutPayment()
+        {
+            await using var app = new AppHost();
+            Buy(app, 2);
+            AssertCompleted(PaymentStatus.Done, "Payment accepted");
+            AssertBought(app);
+        }
+
+        [Fact]
+        public async Task CardPayment_Unpaid_IsRefusedAndKeepsTheCart()
+        {
+            await using var app = new AppHost();
+            Buy(app, 0);
+            Assert.IsType<PaymentMeanViewModel>(AppHost.ViewModel);
+            Assert.Contains("[screen] PaymentActivity", app.Do("tap Next Types[1]"));
+            AssertCompleted(PaymentStatus.Refused, "Payment not completed");
+            app.Do("back");
+            AssertCompleted(PaymentStatus.Refused, "Payment not completed");
+            app.Do("tap ShowCart");
+            Assert.Single(Assert.IsType<CartViewModel>(AppHost.ViewModel).Entries);
+        }
+
+        [Fact]
+        public async Task CardPayment_Paid_IsDone()
+        {
+            await using var app = new AppHost();
+            app.Server.State.PaymentAnswersPaid = true;
+            Buy(app, 0);
+            app.Do("tap Next Types[1]");
+            AssertCompleted(PaymentStatus.Done, "Payment accepted");
+            AssertBought(app);
+        }
+
+        [Fact]
+        public async Task SavedCard_Unpaid_IsRefused_ThenDeleted()
+        {
+            await using var app = new AppHost();
+            app.Server.State.PaymentAnswersPaid = true;
+            Buy(app, 0);
+            app.Do("set SaveCard True", "tap Next Types[1]");
+            app.Server.State.PaymentAnswersPaid = false;
+            var seen = app.Do("tap ShowCart", "tap AddNew", "tap SubmitCategory Categories[0]", "tap AddToCart Products[0]", "tap Buy", "show");
+            Assert.Matches(@"#SavedCard_Information: VISA +\*+\d\d +\d+/\d{4}", seen);
+
+            Assert.Contains("[toast] The payment is not complete.", app.Do("tap UseSavedCardForPurchase"));
+            AssertCompleted(PaymentStatus.Refused, "Payment not completed");
+
+            app.Do("tap ShowCart", "tap Buy", "tap ShowWarningDeleteCard", "press oui");
+            var means = Assert.IsType<PaymentMeanViewModel>(AppHost.ViewModel);
+            Until(() => !means.DoesSavedCardExist);
+            app.Do("back", "tap Buy");
+            Assert.False(Assert.IsType<PaymentMeanViewModel>(AppHost.ViewModel).DoesSavedCardExist);
+        }
+    }
+}
