@@ -35,6 +35,14 @@ namespace FenleVik.Tests.App
             Assert.Equal(title, ((Activity)AppHost.TopView).Title);
         }
 
+        /// <summary>The cart shown, once loaded.</summary>
+        private static CartViewModel Cart()
+        {
+            var cart = Assert.IsType<CartViewModel>(AppHost.ViewModel);
+            Until(() => !cart.IsBusy);
+            return cart;
+        }
+
         /// <summary>The wallet holds the bought ticket and the cart is empty.</summary>
         private static void AssertBought(AppHost app)
         {
@@ -43,7 +51,7 @@ namespace FenleVik.Tests.App
             Until(() => wallet.IdleTickets.Count > 0);
             Assert.Single(wallet.IdleTickets);
             app.Do("tap ShowCatalog", "tap ShowCart");
-            Assert.True(Assert.IsType<CartViewModel>(AppHost.ViewModel).IsCartEmpty);
+            Assert.True(Cart().IsCartEmpty);
         }
 
         [Fact]
@@ -66,7 +74,7 @@ namespace FenleVik.Tests.App
             app.Do("back");
             AssertCompleted(PaymentStatus.Refused, "Payment not completed");
             app.Do("tap ShowCart");
-            Assert.Single(Assert.IsType<CartViewModel>(AppHost.ViewModel).Entries);
+            Assert.Single(Cart().Entries);
         }
 
         [Fact]
