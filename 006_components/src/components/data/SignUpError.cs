@@ -12,6 +12,7 @@ namespace FenleVik.Data.User
         MissingPassword,
         Unknown,
         WrongSecretCode,
+        PhoneHasBeenUsed,
 
         NO_ERROR = None,
         INVALID_UUID = InvalidUUID,
@@ -24,7 +25,6 @@ namespace FenleVik.Data.User
         Success = None,
         WrongWcToken = InvalidUUID,
         WrongCustomerCode = UUIDNotFound,
-        PhoneHasBeenUsed = DuplicateUsername,
         EmailHasBeenUsed = DuplicateEmail
     }
 }

@@ -135,7 +135,7 @@ namespace FenleVik.Client.Core.ViewModels.User
             get { return !canChangeUsername; }
             private set
             {
-                SetProperty(ref canChangeUsername, value);
+                SetProperty(ref canChangeUsername, !value);
             }
         }
 

@@ -78,6 +78,15 @@ namespace FenleVik.Client.Droid.Activities.Customer
                 case ResetPasswordViewModel.ErrorType.InvalidPassword:
                     errorMessage = Resource.String.Error_InvalidPassword;
                     break;
+                case ResetPasswordViewModel.ErrorType.CustomerNotFound:
+                    errorMessage = Resource.String.ResetPassword_EmailNotFound;
+                    break;
+                case ResetPasswordViewModel.ErrorType.MultipleCustomersFound:
+                    errorMessage = Resource.String.ResetPassword_MultipleEmail;
+                    break;
+                case ResetPasswordViewModel.ErrorType.InvalidParameter:
+                    errorMessage = Resource.String.ResetPassword_InvalidParameter;
+                    break;
                 default:
                     errorMessage = Resource.String.Common_Error_General;
                     break;

@@ -78,6 +78,9 @@ namespace FenleVik.Client.Droid.Activities.Customer
                 case SendUsernameViewModel.ErrorType.InvalidEmail:
                     errorMessage = Resource.String.Error_InvalidEmail;
                     break;
+                case SendUsernameViewModel.ErrorType.MultipleCustomersFound:
+                    errorMessage = Resource.String.SendUsername_MultipleEmail;
+                    break;
                 default:
                     errorMessage = Resource.String.Common_Error_General;
                     break;

@@ -93,6 +93,9 @@ namespace FenleVik.Client.Droid.Activities
                     email.SetError(Resources.GetString(Resource.String.SignUp_ErrorEmailInUse), null);
                     return Resources.GetString(Resource.String.SignUp_ErrorEmailInUse);
 
+                case SignUpError.DuplicateUsername:
+                    return Resources.GetString(Resource.String.SignUp_ErrorDuplicateUserName);
+
                 default:
                     return Resources.GetString(Resource.String.APP_GenericError);
             }
@@ -117,6 +120,11 @@ namespace FenleVik.Client.Droid.Activities
                     break;
 
                 case SignUpError.PhoneHasBeenUsed:
+                    ViewModel.SignUpError = SignUpError.Success;
+                    break;
+
+                case SignUpError.DuplicateUsername:
+                    new Android.App.AlertDialog.Builder(this).SetTitle(title).SetMessage(dialogMessage).SetPositiveButton("OK", (s, args) => { }).Show();
                     ViewModel.SignUpError = SignUpError.Success;
                     break;
 
@@ -220,6 +228,22 @@ namespace FenleVik.Client.Droid.Activities
 
                 case SignUpInfoError.TermsAndConditionsShouldBeAccepted:
                     messageId = Resource.String.SignUp_ErrorTermsAndConditionsNotAccepted;
+                    builder.SetTitle(errorMessage);
+                    builder.SetMessage(Resources.GetString(messageId));
+                    builder.SetPositiveButton("OK", (s, e) => { });
+                    builder.Show();
+                    break;
+
+                case SignUpInfoError.MissingUserName:
+                    messageId = Resource.String.SignUp_ErrorMissingUserName;
+                    builder.SetTitle(errorMessage);
+                    builder.SetMessage(Resources.GetString(messageId));
+                    builder.SetPositiveButton("OK", (s, e) => { });
+                    builder.Show();
+                    break;
+
+                case SignUpInfoError.InvalidBirthDate:
+                    messageId = Resource.String.SignUp_ErrorInvalidBirthDate;
                     builder.SetTitle(errorMessage);
                     builder.SetMessage(Resources.GetString(messageId));
                     builder.SetPositiveButton("OK", (s, e) => { });
