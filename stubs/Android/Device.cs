@@ -88,18 +88,23 @@ namespace Android.App
             return done.Task;
         }
 
-        /// <summary>Waits until the UI queue is empty, no HTTP request, page or download is in flight, and neither the UI thread nor the thread pool ran anything for a short while.</summary>
+        /// <summary>Waits until the UI queue is empty, no HTTP request, page or download is in flight, the UI thread ran nothing
+        /// and the thread pool at most one item (the host's own periodic work) for a short while.</summary>
         public static bool WaitIdle(int timeoutMs = 30000)
         {
             var watch = Stopwatch.StartNew();
-            int quiet = 0;
-            long last = -1;
+            int quiet = 0, lastRan = -1;
+            long lastPool = -1, poolWork = 0;
             while (watch.ElapsedMilliseconds < timeoutMs)
             {
-                var work = ran + ThreadPool.CompletedWorkItemCount + ThreadPool.PendingWorkItemCount;
-                quiet = pending == 0 && busy == 0 && work == last ? quiet + 1 : 0;
+                var pool = ThreadPool.CompletedWorkItemCount + ThreadPool.PendingWorkItemCount;
+                poolWork += pool - lastPool;
+                bool calm = pending == 0 && busy == 0 && ran == lastRan && lastPool >= 0 && poolWork <= 1;
+                quiet = calm ? quiet + 1 : 0;
+                if (!calm) poolWork = 0;
                 if (quiet >= 5) return true;
-                last = work;
+                lastRan = ran;
+                lastPool = pool;
                 Thread.Sleep(20);
             }
             return false;
