@@ -1449,6 +1449,10 @@ namespace FenleVik.Client.Droid {
 			
 			public const int WarningCardOverwrite_Message = 2131689924;
 			
+			public const int Error_ValidationBeforeStartingDate = 2131715000;
+			
+			public const int Error_MaxConnectionsAllowed = 2131715001;
+			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}

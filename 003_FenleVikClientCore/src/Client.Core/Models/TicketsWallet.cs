@@ -33,9 +33,6 @@ namespace FenleVik.Client.Core.Models
         {
             switch (ticket.Status)
             {
-                case TicketStatus.ReadyNotActivable:
-                    ActivatedTickets.Add(new UnusedTicketDetailsViewModel(ticket, productInfo));
-                    break;
                 case TicketStatus.Blocked:
                     ActivatedTickets.Add(new UnusedTicketDetailsViewModel(ticket, productInfo));
                     break;
@@ -44,9 +41,6 @@ namespace FenleVik.Client.Core.Models
                     break;
                 case TicketStatus.Used:
                     UsedTickets.Add(new UsedTicketDetailsViewModel(ticket, productInfo));
-                    break;
-                case TicketStatus.ValidationInProgress:
-                    ActivatedTickets.Add(new UnusedTicketDetailsViewModel(ticket, productInfo));
                     break;
                 case TicketStatus.ValidationInProgressUnusedTicket:
                     var usedTicketDetailsViewModel = new UsedTicketDetailsViewModel(ticket, productInfo);

@@ -12,10 +12,10 @@ namespace FenleVik.Client.Droid.Converters
         {
             switch (value)
             {
-                case TicketStatus.Running:
-                case TicketStatus.UseExpired:
+                case TicketStatus.RecentlyUsed:
+                case TicketStatus.Used:
                     return AppStrings.Get(Resource.String.lbl_time_remaining);
-                case TicketStatus.AutoEnded:
+                case TicketStatus.OutOfDate:
                     return AppStrings.Get(Resource.String.lbl_ticket_validated_on);
                 case TicketStatus.Expired:
                     return AppStrings.Get(Resource.String.lbl_expired_on_);

@@ -12,17 +12,16 @@ namespace FenleVik.Client.Droid.Converters
         {
             switch (value)
             {
-                case TicketStatus.Registered:
+                case TicketStatus.Idle:
                     return AppStrings.Get(Resource.String.ticket_status_registered);
-                case TicketStatus.Enabled:
+                case TicketStatus.Activated:
                     return AppStrings.Get(Resource.String.ticket_status_enabled);
-                case TicketStatus.Running:
+                case TicketStatus.RecentlyUsed:
+                case TicketStatus.Used:
                     return AppStrings.Get(Resource.String.ticket_status_running);
-                case TicketStatus.AutoEnded:
-                    return AppStrings.Get(Resource.String.ticket_status_autoEnded);
                 case TicketStatus.Expired:
                     return AppStrings.Get(Resource.String.ticket_status_expired);
-                case TicketStatus.UseExpired:
+                case TicketStatus.OutOfDate:
                     return AppStrings.Get(Resource.String.ticket_status_useExpired);
                 default:
                     return string.Empty;

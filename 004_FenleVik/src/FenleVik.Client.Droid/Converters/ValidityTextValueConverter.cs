@@ -12,13 +12,14 @@ namespace FenleVik.Client.Droid.Converters
         {
             switch (value)
             {
-                case TicketStatus.DeadlinePassed:
+                case TicketStatus.OutOfDate:
                     return AppStrings.Get(Resource.String.lbl_ticket_details_time_below_30);
-                case TicketStatus.Validated:
+                case TicketStatus.RecentlyUsed:
+                case TicketStatus.Used:
                     return AppStrings.Get(Resource.String.lbl_ticket_details_time_end);
-                case TicketStatus.NotYetValidated:
+                case TicketStatus.Idle:
                     return AppStrings.Get(Resource.String.lbl_ticket_details_time_not_valid);
-                case TicketStatus.ProductValidityExpired:
+                case TicketStatus.Expired:
                     return AppStrings.Get(Resource.String.lbl_ticket_details_product_end);
                 default:
                     return string.Empty;

@@ -11,37 +11,28 @@ namespace FenleVik.Data.Tickets
         Canceled,
         Blacklisted,
         RetentionTimeExpired,
-        ReadyNotActivable,
-        ValidationInProgress,
 
         // Bought, never validated
         Generated = Idle,
-        Registered = Idle,
-        NotYetValidated = Idle,
         New = Idle,
         Purchased = Idle,
         // Can be validated (again)
         Activable = Activated,
-        Enabled = Activated,
+        ReadyNotActivable = Activated,
         Paused = Activated,
-        // Just validated, may be validated again
+        // Just validated, may be validated again (the server's ACTIVATED)
         PartiallyUsed = RecentlyUsed,
+        ValidationInProgress = RecentlyUsed,
         Resumed = RecentlyUsed,
         ValidationInProgressUnusedTicket = RecentlyUsed,
         ValidationInClientConnNeeded = RecentlyUsed,
-        Running = RecentlyUsed,
-        // Journey running, no validation left
-        Terminated = Used,
+        // Journey running
         ValidationOk = Used,
-        AutoEnded = Used,
-        Validated = Used,
-        // Journey over
+        // Journey over, no validation left (the server's TERMINATED)
+        Terminated = OutOfDate,
         OutOfTime = OutOfDate,
         Exhausted = OutOfDate,
         Unavailable = OutOfDate,
-        UseExpired = OutOfDate,
-        DeadlinePassed = OutOfDate,
-        ProductValidityExpired = Expired,
         CanceledByCustomer = Canceled,
         BlackListed = Blacklisted,
         Blocked = Blacklisted,

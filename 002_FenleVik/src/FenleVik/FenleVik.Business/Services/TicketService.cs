@@ -82,7 +82,7 @@ namespace FenleVik.Business.Services
 
             var ticket = await db.Get<Ticket>(ticketId, cancellationToken).ConfigureAwait(false);
 
-            if (ticket.Status.Equals(TicketStatus.Expired) || ticket.Status.Equals(TicketStatus.Used))
+            if (ticket.Status.Equals(TicketStatus.Expired) || ticket.Status.Equals(TicketStatus.OutOfDate))
             {
                 throw new TicketValidationException();
             }

@@ -70,13 +70,14 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
 
         public override void OnHidden()
         {
-            base.OnVisible();
+            base.OnHidden();
             StopTimer();
         }
 
         public void Dispose()
         {
             timer?.Dispose();
+            lastValidationTimer?.Dispose();
         }
 
         public async Task Init(string param)

@@ -57,6 +57,12 @@ namespace FenleVik.Client.Droid.Activities
                 case ValidationViewModel.ErrorType.WrongDevice:
                     message = Resource.String.Error_WrongDevice;
                     break;
+                case ValidationViewModel.ErrorType.StartingDate:
+                    message = Resource.String.Error_ValidationBeforeStartingDate;
+                    break;
+                case ValidationViewModel.ErrorType.MaxConnectionsAllowed:
+                    message = Resource.String.Error_MaxConnectionsAllowed;
+                    break;
                 case ValidationViewModel.ErrorType.UnknownError:
                     message = Resource.String.Error_Default;
                     break;

@@ -11,8 +11,8 @@ namespace FenleVik.Core.Helpers
 {
     public static class TicketLifeManager
     {
-        private static readonly TimeSpan RecentlyUsedDuration = TimeSpan.FromSeconds(AppSettings.TicketRecentlyValidatedDurationSeconds);
-        private static readonly TimeSpan RetentionTime = TimeSpan.FromDays(AppSettings.TicketRetentionTime);
+        private static TimeSpan RecentlyUsedDuration => TimeSpan.FromSeconds(AppSettings.TicketRecentlyValidatedDurationSeconds);
+        private static TimeSpan RetentionTime => TimeSpan.FromDays(AppSettings.TicketRetentionTime);
 
         private const int ANONYMIZE_DELAY = -48; // 48h
 
@@ -179,6 +179,7 @@ namespace FenleVik.Core.Helpers
             if (ticket.ExpirationDate != default(DateTime) && Now.DateTime > ticket.ExpirationDate)
             {
                 ticket.Status = TicketStatus.Expired;
+                return;
             }
 
             if (ticket.EndingDate != default(DateTime) && Now.DateTime > ticket.EndingDate)

@@ -233,7 +233,7 @@ namespace FenleVik.Core.Helpers
                 case ApiTicket.TicketStatus.New:
                     return TicketStatus.New;
                 case ApiTicket.TicketStatus.Activated:
-                    return TicketStatus.Activated;
+                    return TicketStatus.PartiallyUsed;
                 case ApiTicket.TicketStatus.Expired:
                     return TicketStatus.Expired;
                 case ApiTicket.TicketStatus.Paused:

@@ -21,13 +21,13 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
             NoToken,
             NotEnoughTokens,
             MaxConnectionsAllowed,
+            PreviousDayTicket,
+            WrongDevice,
 
             UnknownError = Unknown,
-            PreviousDayTicket = StartingDate,
             ExpiredTicket = BadStatus,
             WrongTicketType = NoToken,
-            TicketValidatedPreviously = NotEnoughTokens,
-            WrongDevice = MaxConnectionsAllowed
+            TicketValidatedPreviously = NotEnoughTokens
         }
 
         private readonly IOfferService offerService;

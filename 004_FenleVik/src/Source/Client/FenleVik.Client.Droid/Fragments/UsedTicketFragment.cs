@@ -35,7 +35,7 @@ namespace FenleVik.Client.Droid.Fragments
             TextView fueraDeFecha = View.FindViewById<TextView>(Resource.Id.tv_ticket_detail_outofdate);
             if (ViewModel.IsTicketOutOfDate)
             {
-                fueraDeFecha.Visibility = ViewStates.Gone;
+                fueraDeFecha.Visibility = ViewStates.Visible;
             }
         }
     }

@@ -34,7 +34,7 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
             Update();
         }
 
-        public MvxAsyncCommand Revalidate => revalidate ?? (revalidate = new MvxAsyncCommand(RevalidateImpl));
+        public MvxAsyncCommand Revalidate => revalidate ?? (revalidate = new MvxAsyncCommand(RevalidateImpl, CanRevalidateImpl));
         public bool CanRevalidate => CanRevalidateImpl();
 
         public bool CanRevalidateImpl()
