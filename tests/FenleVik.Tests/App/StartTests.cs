@@ -29,12 +29,12 @@ namespace FenleVik.Tests.App
             string Convert(string name, object value, object parameter = null) =>
                 (string)registry.Find(name).Convert(value, typeof(string), parameter, CultureInfo.InvariantCulture);
 
-            Assert.Equal(new[] { "Not activated", "In use", "Used", "Use period over", "Expired" },
-                new[] { TicketStatus.Idle, TicketStatus.RecentlyUsed, TicketStatus.Used, TicketStatus.OutOfDate, TicketStatus.Expired }.Select(s => Convert("TicketStatus", s)));
+            Assert.Equal(new[] { "Not activated", "Ready to use", "In use", "In use", "Use period over", "Expired" },
+                new[] { TicketStatus.Idle, TicketStatus.Activated, TicketStatus.RecentlyUsed, TicketStatus.Used, TicketStatus.OutOfDate, TicketStatus.Expired }.Select(s => Convert("TicketStatus", s)));
             Assert.Equal(new[] { "Not yet validated", "Valid until", "Validity period over", "Product validity has ended" },
                 new[] { TicketStatus.Idle, TicketStatus.Used, TicketStatus.OutOfDate, TicketStatus.Expired }.Select(s => Convert("ValidityText", s)));
-            Assert.Equal(new[] { "", "Time remaining", "Validated on", "Expired on" },
-                new[] { TicketStatus.Idle, TicketStatus.RecentlyUsed, TicketStatus.Used, TicketStatus.Expired }.Select(s => Convert("RemainingText", s)));
+            Assert.Equal(new[] { "", "Time remaining", "Time remaining", "Validated on", "Expired on" },
+                new[] { TicketStatus.Idle, TicketStatus.RecentlyUsed, TicketStatus.Used, TicketStatus.OutOfDate, TicketStatus.Expired }.Select(s => Convert("RemainingText", s)));
             Assert.Equal(("2.50 €", ""), (Convert("PriceValue", 2.5, "Currency"), Convert("PriceValue", 2.5)));
         }
     }

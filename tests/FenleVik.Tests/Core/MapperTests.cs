@@ -41,8 +41,8 @@ namespace FenleVik.Tests.Core
             var tickets = Mapper.ToLocal(new[]
             {
                 new Remote.Ticket { Id = 1, Type = Remote.Ticket.TicketType.TokenTicket, Status = Remote.Ticket.TicketStatus.New, TokenCount = 5, MaximumJourneyDuration = 60 },
-                new Remote.Ticket { Id = 2, Type = Remote.Ticket.TicketType.DateTicket, Status = Remote.Ticket.TicketStatus.Resumed, Duration = 2, DurationType = Remote.Ticket.TicketDurationType.Week, MaximumJourneyDuration = 60 },
-                new Remote.Ticket { Id = 3, Type = Remote.Ticket.TicketType.TimeTicket, Status = Remote.Ticket.TicketStatus.OutOfTime, MaximumJourneyDuration = 90 }
+                new Remote.Ticket { Id = 2, Type = Remote.Ticket.TicketType.DateTicket, Status = Remote.Ticket.TicketStatus.Activated, Duration = 2, DurationType = Remote.Ticket.TicketDurationType.Week, MaximumJourneyDuration = 60 },
+                new Remote.Ticket { Id = 3, Type = Remote.Ticket.TicketType.TimeTicket, Status = Remote.Ticket.TicketStatus.Terminated, MaximumJourneyDuration = 90 }
             }).ToList();
 
             Assert.Equal((TimeSpan.FromMinutes(60), 5, TicketStatus.Idle), (tickets[0].Duration, tickets[0].TokenCount, tickets[0].Status));
