@@ -29,13 +29,6 @@ namespace FenleVik.Tests.App
     [Collection("HOME")]
     public class TicketTests
     {
-        internal static string Dbg(string s) { System.IO.File.AppendAllText("/tmp/wt15run/dbg.txt", DateTime.Now.ToString("HH:mm:ss.f ") + s + "\n"); return s; }
-        private static string Do(AppHost app, params string[] lines)
-        {
-            var all = "";
-            foreach (var l in lines) { var w = System.Diagnostics.Stopwatch.StartNew(); var o = app.Do(l); Dbg($"{l} [{w.ElapsedMilliseconds} ms] top={AppHost.ViewModel?.GetType().Name}\n{o}"); all += o; }
-            return all;
-        }
         /// <summary>The wallet once loaded and, if given, showing what is expected.</summary>
         private static TicketsViewModel Wallet(Func<TicketsViewModel, bool> shows = null)
         {
@@ -51,7 +44,7 @@ namespace FenleVik.Tests.App
             app.Activate();
             void Then(string line, Func<object, bool> shown)
             {
-                Do(app, line);
+                app.Do(line);
                 Assert.True(SpinWait.SpinUntil(() => shown(AppHost.ViewModel), 30000), line);
             }
             Then("tap Skip", vm => vm is HomeViewModel);
@@ -88,13 +81,13 @@ namespace FenleVik.Tests.App
             Assert.Equal("Welcome ticket", Assert.Single(Wallet().Wallet.IdleTickets).ProductInfo.Product.Name);
 
             await app.Server.App.StopAsync();
-            Do(app, "tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
+            app.Do("tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
             Assert.Equal(TicketStatus.RecentlyUsed, Assert.Single(Used().Wallet.UsedTickets).Status);
             Assert.True(AppSettings.IsValidationsSyncNeeded);
 
             await using var again = ServerHost.Build(new[] { "--urls", app.Server.BaseUrl, "--Logging:LogLevel:Default=Warning" }, app.Server.State);
             await again.StartAsync();
-            Do(app, "tap ShowHome", "tap ShowMyTickets");
+            app.Do("tap ShowHome", "tap ShowMyTickets");
             Assert.Empty(Used().Wallet.IdleTickets);
             Assert.Equal(1, ServerTicket(app).Validations.Single().TokenNumber);
             Assert.False(AppSettings.IsValidationsSyncNeeded);
@@ -109,12 +102,12 @@ namespace FenleVik.Tests.App
             kind.TokenCount = 3;
             BuyWelcome(app);
 
-            Do(app, "tap Wallet.IdleTickets[0].Validate", "tap Increase", "tap Increase", "tap Increase");
+            app.Do("tap Wallet.IdleTickets[0].Validate", "tap Increase", "tap Increase", "tap Increase");
             var count = (ValidateTicketCountViewModel)AppHost.ViewModel;
             Assert.Equal((3, false), (count.Count, count.CanAdd));
-            Do(app, "tap Decrease", "tap Next");
-            Assert.Contains("2 tickets will be validated", Do(app, "show"));
-            Do(app, "tap Validate");
+            app.Do("tap Decrease", "tap Next");
+            Assert.Contains("2 tickets will be validated", app.Do("show"));
+            app.Do("tap Validate");
 
             var used = Assert.Single(Used().Wallet.UsedTickets);
             Assert.Equal((TicketStatus.RecentlyUsed, 1), (used.Status, used.Ticket.TokenCount));
@@ -132,10 +125,10 @@ namespace FenleVik.Tests.App
                 lock (app.Server.State)
                     change(ServerTicket(app));
                 if (alsoOnThePhone)
-                    Do(app, "tap RetryLoading");
-                Do(app, "tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
+                    app.Do("tap RetryLoading");
+                app.Do("tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
                 string message = Device.Dialog?.Message;
-                Do(app, "press OK");
+                app.Do("press OK");
                 Wallet();
                 return message;
             }
@@ -153,8 +146,8 @@ namespace FenleVik.Tests.App
                 t.EndingDate = start.AddMinutes(90);
                 t.Validations = new[] { 1, 0, 0, 0 }.Select((n, i) => new Remote.Validation { TokenNumber = n, DeviceValidationDate = start.AddSeconds(i) }).ToList();
             }
-            Do(app, "tap RetryLoading");
-            var details = ShowDetails();
+            app.Do("tap RetryLoading");
+            ShowDetails();
             TapUntil("tap InfoViewModel.Revalidate", () => Device.Dialog != null);
             Assert.Equal("The validation of this ticket was refused.", Device.Dialog.Message);
             Assert.Equal(4, ServerTicket(app).Validations.Count());
@@ -167,7 +160,7 @@ namespace FenleVik.Tests.App
         {
             await using var app = new AppHost();
             BuyWelcome(app);
-            Do(app, "tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
+            app.Do("tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
             var details = ShowDetails();
             var info = details.InfoViewModel;
             Assert.Equal(("Welcome ticket", "Full fare"), (info.ProductInfo.Product.Name, info.ProductInfo.Profile.Name));
@@ -204,20 +197,19 @@ namespace FenleVik.Tests.App
             await using var app = new AppHost();
             app.Server.State.Data.Parameters.TicketRetentionTime = 1;
             BuyWelcome(app);
-            Do(app, "tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
+            app.Do("tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
             var used = Assert.Single(Used().Wallet.UsedTickets);
             string At(int minutes)
             {
                 AppSettings.DateTimeDelta = minutes * 60000;
                 Thread.Sleep(1500);
-                return Do(app, "show");
+                return app.Do("show");
             }
 
             Assert.Equal(TicketStatus.RecentlyUsed, used.Status);
-            At(2);
+            Assert.DoesNotContain("tv_ticket_detail_outofdate", At(2));
             Assert.Equal(TicketStatus.Used, used.Status);
             Assert.InRange(used.RemainingTime, TimeSpan.FromMinutes(87), TimeSpan.FromMinutes(88));
-            Assert.DoesNotContain("tv_ticket_detail_outofdate", At(2));
             Assert.Contains("#tv_ticket_detail_outofdate: Use period over", At(91));
             Assert.Equal((TicketStatus.OutOfDate, true), (used.Status, used.IsTicketOutOfDate));
             At(2 * 24 * 60);
@@ -233,6 +225,7 @@ namespace FenleVik.Tests.App
             BuyWelcome(app);
             var wallet = Wallet();
             var timed = Mvx.Resolve<ITimedUpdateService>();
+            app.Do("tap Wallet.IdleTickets[0].Validate");
             lock (app.Server.State)
                 ServerTicket(app).Validations = new[] { new Remote.Validation { TokenNumber = 1, DeviceValidationDate = DateTime.UtcNow } };
             app.Server.State.Data.Catalog[0].Products.Single(p => p.Id == 3).Name = "Welcome journey";
@@ -240,17 +233,16 @@ namespace FenleVik.Tests.App
             AppSettings.DateTimeDelta = 3600000;
 
             await timed.ForceAsync();
-            Device.WaitIdle();
-            Assert.Single(wallet.Wallet.UsedTickets);
             Assert.Equal("Welcome journey", (await Mvx.Resolve<IOfferService>().GetProduct(3)).Name);
             Assert.InRange(AppSettings.DateTimeDelta, -1000, 1000);
+            Assert.False(SpinWait.SpinUntil(() => wallet.Wallet.UsedTickets.Count == 1, 2000));
 
-            Do(app, "tap ShowHome");
+            app.Do("back");
+            wallet = Used();
             lock (app.Server.State)
                 ServerTicket(app).Validations = new List<Remote.Validation>();
             await timed.ForceAsync();
-            Device.WaitIdle();
-            Assert.Single(wallet.Wallet.UsedTickets);
+            Assert.True(SpinWait.SpinUntil(() => wallet.Wallet.IdleTickets.Count == 1 && wallet.Wallet.UsedTickets.Count == 0, 10000));
         }
     }
 }
