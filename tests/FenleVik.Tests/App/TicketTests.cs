@@ -127,6 +127,7 @@ namespace FenleVik.Tests.App
                 if (alsoOnThePhone)
                     app.Do("tap RetryLoading");
                 app.Do("tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
+                SpinWait.SpinUntil(() => Device.Dialog?.Title == "Error", 10000);
                 string message = Device.Dialog?.Message;
                 app.Do("press OK");
                 Wallet();
@@ -148,7 +149,7 @@ namespace FenleVik.Tests.App
             }
             app.Do("tap RetryLoading");
             ShowDetails();
-            TapUntil("tap InfoViewModel.Revalidate", () => Device.Dialog != null);
+            TapUntil("tap InfoViewModel.Revalidate", () => Device.Dialog?.Title == "FenleVik");
             Assert.Equal("The validation of this ticket was refused.", Device.Dialog.Message);
             Assert.Equal(4, ServerTicket(app).Validations.Count());
             FenleVik.Phone.Program.Do("press OK");
