@@ -1490,6 +1490,9 @@ namespace FenleVik.Client.Droid {
 			public const int Menu_LogIn = 2131712300;
 			
 			public const int Menu_LogOutNow = 2131712301;
+			public const int Error_ValidationBeforeStartingDate = 2131715000;
+			
+			public const int Error_MaxConnectionsAllowed = 2131715001;
 			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
