@@ -33,7 +33,8 @@ namespace FenleVik.Phone
                 {
                     Console.WriteLine($"[phone] {e.GetBaseException().Message}");
                 }
-                Device.WaitIdle();
+                // A screen that counts down keeps the app busy: the user reads it after a while.
+                Device.WaitIdle(5000);
             }
         }
 

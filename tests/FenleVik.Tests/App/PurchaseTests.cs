@@ -95,6 +95,7 @@ namespace FenleVik.Tests.App
             app.Server.State.PaymentAnswersPaid = true;
             Buy(app, 0);
             app.Do("set SaveCard True", "tap Next Types[1]");
+            Until(() => AppHost.ViewModel is PurchaseCompletedViewModel);
             app.Server.State.PaymentAnswersPaid = false;
             var seen = app.Do("tap ShowCart", "tap AddNew", "tap SubmitCategory Categories[0]", "tap AddToCart Products[0]", "tap Buy", "show");
             Assert.Matches(@"#SavedCard_Information: VISA +\*+\d\d +\d+/\d{4}", seen);

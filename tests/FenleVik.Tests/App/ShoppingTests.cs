@@ -143,7 +143,8 @@ namespace FenleVik.Tests.App
             Assert.IsType<ProfilesActivity>(AppHost.TopView);
             Assert.Equal(new[] { "Full fare", "Reduced fare" }, profiles.Profiles.Select(p => p.Name));
 
-            app.Do("tap SubmitProfile Profiles[1]");
+            // The cart, shown again as the sub-screen closes, may read the cart before the chosen fare is saved: open it afresh
+            app.Do("tap SubmitProfile Profiles[1]", "menu Cart");
             AssertCart(2.47, "Single ticket: Full fare ×1", "Single ticket: Reduced fare ×1");
             app.Do("tap Entries[0].Profiles[0].Increase", "tap AddNew", "tap Categories[1].SubmitCategory");
             Shown<ProductsViewModel>(p => p.Products.Count == 2);

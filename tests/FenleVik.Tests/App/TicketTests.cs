@@ -185,6 +185,7 @@ namespace FenleVik.Tests.App
                 var source = new RGBLuminanceSource(bitmap.Pixels.Select(p => (byte)(p & 0xFF)).ToArray(), bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.Gray8);
                 return new QRCodeReader().decode(new BinaryBitmap(new HybridBinarizer(source))).Text;
             }
+            Assert.True(SpinWait.SpinUntil(() => Device.Invoke(() => Device.TopActivity.FindViewById<ImageView>(Resource.Id.imageView1).Bitmap != null).Result, 15000));
             Assert.Equal(content, Drawn());
 
             TapUntil("tap InfoViewModel.Revalidate", () => details.QrcodeViewModel.QrCodeContent != content && Drawn() == details.QrcodeViewModel.QrCodeContent);
