@@ -17,6 +17,7 @@ using FenleVik.Core.Helpers;
 using MvvmCross.Droid.Views;
 using MvvmCross.Platform;
 using Xunit;
+using static FenleVik.Tests.App.AppHost;
 using R = FenleVik.Client.Droid.Resource;
 
 namespace FenleVik.Tests.App
@@ -24,18 +25,10 @@ namespace FenleVik.Tests.App
     [Collection("HOME")]
     public class AccountPagesTests
     {
-        /// <summary>Waits (at most 30 s) until the shown view model is ready.</summary>
-        private static T Until<T>(Func<T, bool> ready)
-        {
-            for (int i = 0; i < 300 && !Device.Invoke(() => AppHost.ViewModel is T vm && ready(vm)).Result; i++)
-                Thread.Sleep(100);
-            return Assert.IsAssignableFrom<T>(AppHost.ViewModel);
-        }
-
         /// <summary>Once the screen of T is ready, types the line.</summary>
         private static string Do<T>(AppHost app, string line, Func<T, bool> ready = null)
         {
-            Until(ready ?? (_ => true));
+            Shown(ready);
             return app.Do(line);
         }
 
@@ -44,7 +37,7 @@ namespace FenleVik.Tests.App
         {
             app.Activate();
             Do<SignUpAskViewModel>(app, "tap Skip");
-            Until<HomeViewModel>(_ => true);
+            Shown<HomeViewModel>(_ => true);
         }
 
         private static ViewStates Visibility(int id) => Device.Invoke(() => Device.TopActivity.FindViewById<View>(id).Visibility).Result;
@@ -60,7 +53,7 @@ namespace FenleVik.Tests.App
             Do<CartViewModel>(app, "tap Buy", vm => vm.Entries.Count > 0);
             Do<PurchaseCompletedViewModel>(app, "tap ShowInvoices");
 
-            var order = Until<OrdersViewModel>(vm => vm.Orders.Count > 0).Orders.Single().Order;
+            var order = Shown<OrdersViewModel>(vm => vm.Orders.Count > 0).Orders.Single().Order;
             Assert.Equal(("Welcome ticket", 0.0), (order.Products.Single().ProductName, order.TotalPrice));
             var seen = app.Do("tap Orders[0].DownloadInvoice");
 
@@ -82,7 +75,7 @@ namespace FenleVik.Tests.App
             await api.Customer.SignUp(uuid, new FenleVik.Api.Models.Customer { Username = "bob", Mail = "taken@example.org", Password = "p" });
             Home(app);
             app.Do("menu My profile");
-            Until<MyProfileViewModel>(vm => vm.SignUpInfo.Phone != null && vm.Profiles.Count > 1);
+            Shown<MyProfileViewModel>(vm => vm.SignUpInfo.Phone != null && vm.Profiles.Count > 1);
 
             Assert.Contains("[error] Please enter a valid first name.", app.Do("set SignUpInfo.FirstName ", "tap Save"));
             Assert.Contains("[error] This e-mail address is not valid.",
@@ -94,7 +87,7 @@ namespace FenleVik.Tests.App
             var token = AppSettings.AuthToken;
             var seen = app.Do("set SignUpInfo.Mail Ann@Example.org", "tap ProfileChanged Profiles[1]", "tap Save");
             Assert.Contains("[screen] AppInitializationActivity", seen);
-            Until<HomeViewModel>(_ => true);
+            Shown<HomeViewModel>(_ => true);
             Assert.NotEqual(token, AppSettings.AuthToken);
             var saved = await api.Customer.Get(AppSettings.AuthToken);
             Assert.Equal(("Ann", "ann@example.org", 2), (saved.FirstName, saved.Mail, saved.Profiles.Single().Id));
@@ -110,15 +103,15 @@ namespace FenleVik.Tests.App
             Home(app);
 
             app.Do("menu Legal notice");
-            Until<DisclaimerViewModel>(_ => Device.TopActivity.FindViewById<View>(R.Id.DisclaimerMainLayout_Loading).Visibility == ViewStates.Gone);
+            Shown<DisclaimerViewModel>(_ => Device.TopActivity.FindViewById<View>(R.Id.DisclaimerMainLayout_Loading).Visibility == ViewStates.Gone);
             Assert.Equal(app.Server.BaseUrl + "pages/disclaimer", Device.Invoke(() => Device.TopActivity.FindViewById<Android.Webkit.WebView>(R.Id.DisclaimerContentWeb).Url).Result);
             Assert.Equal((ViewStates.Visible, ViewStates.Gone), (Visibility(R.Id.DisclaimerContentWeb), Visibility(R.Id.DisclaimerMainLayout_Error)));
 
             app.Do("back");
-            Until<HomeViewModel>(_ => true);
+            Shown<HomeViewModel>(_ => true);
             app.Do("menu My profile");
             Do<MyProfileViewModel>(app, "tap ShowTermsOfSale");
-            Until<TermsOfSaleViewModel>(_ => Device.TopActivity.FindViewById<View>(R.Id.layout_loading).Visibility == ViewStates.Gone);
+            Shown<TermsOfSaleViewModel>(_ => Device.TopActivity.FindViewById<View>(R.Id.layout_loading).Visibility == ViewStates.Gone);
             Assert.Equal((ViewStates.Gone, ViewStates.Visible), (Visibility(R.Id.webview), Visibility(R.Id.layout_error)));
         }
     }

@@ -7,6 +7,7 @@ using FenleVik.Client.Core.ViewModels;
 using FenleVik.Client.Core.ViewModels.User;
 using FenleVik.Core.Helpers;
 using Xunit;
+using static FenleVik.Tests.App.AppHost;
 
 namespace FenleVik.Tests.App
 {
@@ -19,14 +20,6 @@ namespace FenleVik.Tests.App
             app.Activate();
             app.Server.State.Locked(() => app.Server.State.SignUp(AppSettings.Uuid,
                 new Customer { Username = "ann", Mail = "ann@example.com", Password = "secret12" }));
-        }
-
-        /// <summary>The view model shown, once it is a T: the stand-in device may look idle while the session still starts.</summary>
-        private static T Shown<T>()
-        {
-            for (int i = 0; i < 100 && !(AppHost.ViewModel is T); i++)
-                Thread.Sleep(100);
-            return Assert.IsType<T>(AppHost.ViewModel);
         }
 
         [Fact]

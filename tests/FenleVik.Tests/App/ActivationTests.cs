@@ -74,12 +74,12 @@ namespace FenleVik.Tests.App
             app.Do("tap SignUp");
             Assert.IsType<SignUpViewModel>(AppHost.ViewModel);
             app.Do("back", "tap Skip");
-            app.Screen<HomeViewModel>();
+            AppHost.Shown<HomeViewModel>();
             Assert.False(string.IsNullOrEmpty(AppSettings.AuthToken));
             Assert.False(string.IsNullOrEmpty(AppSettings.PublicKey));
 
             app.Launch();
-            app.Screen<HomeViewModel>();
+            AppHost.Shown<HomeViewModel>();
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using FenleVik.Server;
@@ -31,7 +33,7 @@ namespace FenleVik.Tests.App
         /// <summary>The view shown last.</summary>
         public static object TopView => (object)Device.TopFragment ?? Device.TopActivity;
 
-        public static object ViewModel => ((IMvxAndroidView)TopView).ViewModel;
+        public static object ViewModel => (TopView as IMvxAndroidView)?.ViewModel;
 
         /// <summary>The code of the last SMS the server sent.</summary>
         public string SmsCode => Server.State.Otps.Values.Last().Code;
@@ -55,11 +57,17 @@ namespace FenleVik.Tests.App
             lock (output) return output.GetStringBuilder().ToString(start, output.GetStringBuilder().Length - start);
         }
 
-        /// <summary>Waits until the view shown last has a view model of this type (a screen may come after disk work that looks idle), and returns it.</summary>
-        public T Screen<T>()
+        /// <summary>Waits (at most 30 s) for what the app does in the background: Device.WaitIdle can return while one long SQLite call runs.</summary>
+        public static void Until(Func<bool> condition)
         {
-            for (int i = 0; i < 100 && !(ViewModel is T); i++)
-                Device.WaitIdle();
+            for (var watch = Stopwatch.StartNew(); !Device.Invoke(condition).Result && watch.ElapsedMilliseconds < 30000;)
+                Thread.Sleep(50);
+        }
+
+        /// <summary>The view model of the view shown last, once it is a T that is ready.</summary>
+        public static T Shown<T>(Func<T, bool> ready = null)
+        {
+            Until(() => ViewModel is T vm && (ready == null || ready(vm)));
             return Assert.IsType<T>(ViewModel);
         }
 

@@ -7,19 +7,13 @@ using FenleVik.Client.Core.ViewModels;
 using FenleVik.Client.Core.ViewModels.Sale;
 using FenleVik.Client.Core.ViewModels.Tickets;
 using Xunit;
+using static FenleVik.Tests.App.AppHost;
 
 namespace FenleVik.Tests.App
 {
     [Collection("HOME")]
     public class PurchaseTests
     {
-        /// <summary>Waits (a bounded while) for what the app does in the background.</summary>
-        private static void Until(Func<bool> done)
-        {
-            for (int i = 0; i < 100 && !done(); i++)
-                Thread.Sleep(300);
-        }
-
         /// <summary>The implicit account, product i of the first category into the cart, then Buy.</summary>
         private static void Buy(AppHost app, int product)
         {

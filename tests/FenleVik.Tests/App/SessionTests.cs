@@ -14,19 +14,13 @@ using FenleVik.Client.Droid.Activities;
 using FenleVik.Core.Helpers;
 using MvvmCross.Platform;
 using Xunit;
+using static FenleVik.Tests.App.AppHost;
 
 namespace FenleVik.Tests.App
 {
     [Collection("HOME")]
     public class SessionTests
     {
-        /// <summary>Waits up to 30 s for the condition: Device.WaitIdle can return while one long SQLite call runs.</summary>
-        private static void Until(Func<bool> condition)
-        {
-            for (var watch = Stopwatch.StartNew(); !condition() && watch.ElapsedMilliseconds < 30000;)
-                Thread.Sleep(50);
-        }
-
         /// <summary>Types the lines, then waits for a view with a T view model.</summary>
         private static T Shown<T>(AppHost app, params string[] lines)
         {

@@ -11,6 +11,7 @@ using FenleVik.Client.Core.ViewModels.User;
 using FenleVik.Client.Droid.Activities;
 using MvvmCross.Droid.Views;
 using Xunit;
+using static FenleVik.Tests.App.AppHost;
 
 namespace FenleVik.Tests.App
 {
@@ -34,20 +35,6 @@ namespace FenleVik.Tests.App
         }
 
         /// <summary>Polls on the UI thread until the condition holds: on a busy machine the phone's idle wait can end while a screen still loads.</summary>
-        private static void Until(Func<bool> condition)
-        {
-            for (var watch = Stopwatch.StartNew(); watch.Elapsed < TimeSpan.FromSeconds(30) && !Device.Invoke(condition).Result; Thread.Sleep(50))
-            {
-            }
-        }
-
-        private static T Shown<T>(Func<T, bool> ready) where T : class
-        {
-            Until(() => (AppHost.TopView as IMvxAndroidView)?.ViewModel is T vm && ready(vm));
-            return Assert.IsType<T>(AppHost.ViewModel);
-        }
-
-        /// <summary>The cart shows these lines ("product: fare ×quantity") and this total.</summary>
         private static void AssertCart(double total, params string[] lines)
         {
             static string[] Lines(CartViewModel c) =>
