@@ -1,4 +1,4 @@
-// Stands in for the phone itself: one UI thread with a work queue, the activity stack, open dialogs, and the small driver API (Launch, WaitIdle, Back, Press, Texts).
+// Stands in for the phone itself: one UI thread with a work queue, the activity stack, open dialogs, and the small driver API (Launch, WaitIdle, Back, Press, Menu, Texts).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
