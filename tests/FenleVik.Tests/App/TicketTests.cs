@@ -188,7 +188,9 @@ namespace FenleVik.Tests.App
             Assert.True(SpinWait.SpinUntil(() => Device.Invoke(() => Device.TopActivity.FindViewById<ImageView>(Resource.Id.imageView1).Bitmap != null).Result, 15000));
             Assert.Equal(content, Drawn());
 
-            TapUntil("tap InfoViewModel.Revalidate", () => details.QrcodeViewModel.QrCodeContent != content && Drawn() == details.QrcodeViewModel.QrCodeContent);
+            Assert.True(SpinWait.SpinUntil(() => details.Ticket != details.QrcodeViewModel.Ticket, 5000));
+            string Connection() => ServerTicket(app).Validations.Skip(1).SingleOrDefault()?.DeviceValidationDate.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+            TapUntil("tap InfoViewModel.Revalidate", () => Connection() != null && details.QrcodeViewModel.QrCodeContent.Split(';')[6] == Connection() && Drawn() == details.QrcodeViewModel.QrCodeContent);
             Assert.Equal(new[] { 1, 0 }, ServerTicket(app).Validations.Select(v => v.TokenNumber));
             FenleVik.Phone.Program.Do("back");
         }

@@ -225,7 +225,7 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
 
         public TicketDetailsQrcodeViewModel updateQRCode(Ticket ticket, ProductInfo productInfo, int count)
         {
-            QrcodeViewModel.UpdateQrCode();
+            QrcodeViewModel.UpdateQrCode(ticket);
             return QrcodeViewModel;
         }
 

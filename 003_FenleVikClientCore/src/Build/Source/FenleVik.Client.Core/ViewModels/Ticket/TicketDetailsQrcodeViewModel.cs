@@ -36,8 +36,9 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
             private set {SetProperty(ref qrcodeContent,value);}
         }
 
-        public void UpdateQrCode()
+        public void UpdateQrCode(Ticket ticket)
         {
+            Ticket = ticket;
             var content = GetQrCodeContent();
             InvokeOnMainThread(() =>
             {
