@@ -148,7 +148,7 @@ namespace FenleVik.Server
         public IResult SignUp(string uuid, Customer c)
         {
             if (!devices.TryGetValue(uuid, out var msisdn))
-                return Error(400, 140001, "UUID not found");
+                return Error(400, 14001, "UUID not found");
             var error = CheckCustomer(c, null);
             if (error != null)
                 return error;

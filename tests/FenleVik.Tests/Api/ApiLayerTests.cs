@@ -34,7 +34,7 @@ namespace FenleVik.Tests.Api
 
         [Theory]
         [InlineData(true, 400, "{\"code\":2002}", typeof(DuplicateUserNameException))]
-        [InlineData(true, 400, "{\"code\":140001}", typeof(UuidNotFoundException))]
+        [InlineData(true, 400, "{\"code\":14001}", typeof(UuidNotFoundException))]
         [InlineData(true, 400, "{\"code\":1}", typeof(MissingParameterException))]
         [InlineData(false, 400, "{\"code\":2001}", typeof(BadCredentialsException))]
         [InlineData(false, 400, "{\"code\":14001}", typeof(UuidNotFoundException))]

@@ -223,7 +223,7 @@ namespace FenleVik.Api.Clients.Api
                         case 2002: throw new DuplicateUserNameException();
                         case 2003: throw new MissingPasswordException();
                         case 2006: throw new DuplicateEmailException();
-                        case 140001: throw new UuidNotFoundException(uuid);
+                        case 14001: throw new UuidNotFoundException(uuid);
 
                         default: throw new MissingParameterException();
                     }
