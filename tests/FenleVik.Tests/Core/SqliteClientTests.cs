@@ -11,7 +11,7 @@ namespace FenleVik.Tests.Core
     public class SqliteClientTests
     {
         [Fact]
-        public async Task SaveCatalog_ThenQueryByCategoryAndProduct()
+        public async Task SaveCatalogAndCustomerProfiles_ThenQueryByCategoryProductAndCustomer()
         {
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".db3");
             var connection = new SQLiteAsyncConnection(path);
@@ -26,6 +26,10 @@ namespace FenleVik.Tests.Core
                 Assert.Equal(new[] { 100, 101 }, (await db.GetProfilesFromProduct(10)).Select(p => p.Id).OrderBy(i => i));
                 Assert.Equal(new[] { 101 }, (await db.GetProfilesFromProduct(12)).Select(p => p.Id));
                 Assert.Equal("Tram", (await db.Get<FenleVik.Data.Offer.Category>(2)).Name);
+
+                await db.Save(new FenleVik.Data.User.CustomerProfile(7, 100));
+                await db.Save(new FenleVik.Data.User.CustomerProfile(7, 101));
+                Assert.Equal(new[] { 100, 101 }, (await db.GetCustomerProfiles(7)).Select(p => p.Id).OrderBy(i => i));
             }
             finally
             {

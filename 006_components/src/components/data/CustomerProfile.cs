@@ -21,8 +21,8 @@ namespace FenleVik.Data.User
             ProfileId = profileId;
         }
 
-        [PrimaryKey, Column("_id")]
-        public int Id { get; set; }
+        [PrimaryKey, AutoIncrement, Column("_id")]
+        public int? Id { get; set; }
 
         public int CustomerId { get; set; }
 
