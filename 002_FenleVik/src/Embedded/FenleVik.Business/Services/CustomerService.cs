@@ -315,6 +315,7 @@ namespace FenleVik.Business.Services
 
         if (customer.Profiles != null)
         {
+          await db.DeleteAll<CustomerProfile>().ConfigureAwait(false);
           foreach (Data.Offer.Profile profile in customer.Profiles)
           {
             var customerProfile = new CustomerProfile(customer.Id, profile.Id);
@@ -428,6 +429,7 @@ namespace FenleVik.Business.Services
 
         if (customer.Profiles != null)
         {
+          await db.DeleteAll<CustomerProfile>(cancellationToken).ConfigureAwait(false);
           IEnumerable<Data.Offer.Profile> profiles = customer.Profiles.ToLocal();
           foreach (Data.Offer.Profile profile in profiles)
           {
