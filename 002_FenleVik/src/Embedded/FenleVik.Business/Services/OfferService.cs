@@ -104,6 +104,7 @@ namespace FenleVik.Business.Services
     /// <returns>The fresh catalog.</returns>
     public async Task<Catalog> ForceCatalogUpdate(CancellationToken cancellationToken = new CancellationToken())
     {
+      catalogLastModified = await apiService.FenleVik.Catalog.GetLastModified(AppSettings.AuthToken, cancellationToken).ConfigureAwait(false);
       IEnumerable<CatalogEntry> catalogEntries = await Task.Run(async () => await apiService.FenleVik.Catalog.GetCatalog(AppSettings.AuthToken, cancellationToken).ConfigureAwait(false), cancellationToken).ConfigureAwait(false);
       Catalog catalog = catalogEntries.ToLocal();
       await db.SaveCatalog(catalog).ConfigureAwait(false);

@@ -50,7 +50,7 @@ namespace FenleVik.Business.Services
                 if (dateSync == DateTime.Parse("01/01/0001 00:00:00"))
                 {
                     AppSettings.DateTimeDelta = 1;
-                    AppSettings.LastDateTimeSync = Now.DateTime;
+                    AppSettings.LastDateTimeSync = dateSync = Now.DateTime;
                     AppSettings.IsConnectionRequired = false;
                 }
             }

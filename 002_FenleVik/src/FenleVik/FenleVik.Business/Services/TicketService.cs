@@ -50,7 +50,11 @@ namespace FenleVik.Business.Services
             {
                 var tickets = localTickets.ToList();
 
-                ticket = tickets.Where(x => x.Id.Equals(id)).First();
+                ticket = tickets.Where(x => x.Id.Equals(id)).FirstOrDefault();
+                if (ticket == null)
+                {
+                    return null;
+                }
 
                 var validations = await db.GetValidations(id, cancellationToken).ConfigureAwait(false);
                 ticket.Validations = validations.ToList();

@@ -68,7 +68,7 @@ namespace FenleVik.Business.Services
 
                 lockedUpdateCatalog = new LockedUpdate(TimeSpan.FromDays(1), () => UpdateCatalog());
                 lockedUpdateMisc = new LockedUpdate(TimeSpan.FromMinutes(10), () => UpdateDateTime());
-                lockedUpdate = new LockedUpdate(TimeSpan.FromMinutes(1), () => UpdateTickets());
+                lockedUpdate = new LockedUpdate(TimeSpan.FromMinutes(1), () => UpdateTickets(), () => UpdateCart(), () => UpdateOrders());
             }
             catch (Exception)
             {
