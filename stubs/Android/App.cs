@@ -88,6 +88,10 @@ namespace Android.App
         {
         }
 
+        protected internal virtual void OnDestroy()
+        {
+        }
+
         internal void PerformCreate() => OnCreate(null);
 
         internal void PerformResume()
@@ -109,6 +113,13 @@ namespace Android.App
             Resumed = false;
             (this as FragmentActivity)?.SupportFragmentManager.Pause();
             OnPause();
+        }
+
+        /// <summary>The activity is gone (finished, or left behind by a NoHistory start): its fragments' views, then OnDestroy.</summary>
+        internal void PerformDestroy()
+        {
+            (this as FragmentActivity)?.SupportFragmentManager.DestroyViews();
+            OnDestroy();
         }
     }
 

@@ -169,14 +169,18 @@ namespace Android.App
             activity.PerformCreate();
             if (activity.IsFinishing)
             {
+                activity.PerformDestroy();
                 top?.PerformResume();
                 return;
             }
+            bool dropped;
             lock (Sync)
             {
                 Stack.Add(activity);
-                if (top != null && top.NoHistory && Stack.Remove(top)) Gone(top);
+                dropped = top != null && top.NoHistory && Stack.Remove(top);
+                if (dropped) Gone(top);
             }
+            if (dropped) top.PerformDestroy();
             activity.PerformResume();
         }
 
@@ -190,9 +194,9 @@ namespace Android.App
                 Gone(activity);
                 if (!Stack.Remove(activity)) return;
             }
-            if (!wasTop) return;
-            activity.PerformPause();
-            TopActivity?.PerformResume();
+            if (wasTop) activity.PerformPause();
+            activity.PerformDestroy();
+            if (wasTop) TopActivity?.PerformResume();
         }
 
         /// <summary>A finished activity takes its dialogs with it.</summary>

@@ -13,6 +13,7 @@ namespace Android.Support.V4.App
     public class Fragment : Java.Lang.Object
     {
         private FragmentManager child;
+        private bool viewDestroyed;
 
         public bool RetainInstance { get; set; }
 
@@ -48,6 +49,10 @@ namespace Android.Support.V4.App
         {
         }
 
+        public virtual void OnDestroyView()
+        {
+        }
+
         internal void CreateView(ViewGroup container)
         {
             Container = container;
@@ -69,6 +74,15 @@ namespace Android.Support.V4.App
             Resumed = false;
             child?.Pause();
             OnPause();
+        }
+
+        /// <summary>The view is dropped for good (the fragment is removed, or its activity is destroyed): OnDestroyView runs once.</summary>
+        internal void PerformDestroyView()
+        {
+            if (View == null || viewDestroyed) return;
+            viewDestroyed = true;
+            child?.DestroyViews();
+            OnDestroyView();
         }
     }
 
@@ -136,6 +150,7 @@ namespace Android.Support.V4.App
             Add(fragment, container);
             presented.Add(fragment);
             if (addToBackStack) backStack.Add((fragment, old));
+            else old?.PerformDestroyView();
             if (Resumed) Device.RaiseShown(fragment);
         }
 
@@ -153,6 +168,7 @@ namespace Android.Support.V4.App
             if (!added.Remove(fragment)) return;
             fragment.PerformPause();
             fragment.Container?.RemoveView(fragment.View);
+            fragment.PerformDestroyView();
         }
 
         internal IEnumerable<Fragment> Fragments => added.ToList();
@@ -165,6 +181,12 @@ namespace Android.Support.V4.App
         internal void Pause()
         {
             foreach (var f in added.ToList()) f.PerformPause();
+        }
+
+        /// <summary>Drops the views of the fragments shown and of those kept for Back, as when the activity is destroyed.</summary>
+        internal void DestroyViews()
+        {
+            foreach (var f in added.Concat(backStack.Select(b => b.Replaced)).Where(f => f != null).Distinct().ToList()) f.PerformDestroyView();
         }
     }
 
