@@ -94,6 +94,19 @@ namespace FenleVik.Tests.App
         }
 
         [Fact]
+        public async Task Validate_OfflineLongerThanAllowed_OneNoConnectionDialog()
+        {
+            await using var app = new AppHost();
+            BuyWelcome(app);
+            await app.Server.App.StopAsync();
+            AppSettings.LastDateTimeSync = DateTime.UtcNow.AddDays(-2);
+
+            string shown = app.Do("tap Wallet.IdleTickets[0].Validate");
+            Assert.IsType<ValidateTicketCountViewModel>(AppHost.ViewModel);
+            Assert.Single(shown.Split('\n'), l => l.StartsWith("[dialog] No connection"));
+        }
+
+        [Fact]
         public async Task Validate_ChosenTokens_RecordedByTheServer_TicketInUse()
         {
             await using var app = new AppHost();

@@ -106,10 +106,6 @@ namespace FenleVik.Client.Droid.Activities.Base
             // Create progress indicator for busy flag
             busyProgress = BindableProgress.CreateAutoCancelable(this, ViewModel, x => x.IsBusy);
             busyProgress.SetMessage(LoadingMessageId);
-
-            //check if an network connection is required for this view
-            //and show the settings when it is missing
-            this.ConnectionRequired();
         }
 
         protected void SetActionBarButton(bool isEnable)
@@ -139,6 +135,16 @@ namespace FenleVik.Client.Droid.Activities.Base
         {
             base.OnPause();
             ViewModel.OnHidden();
+        }
+
+        /// <summary>
+        /// Called when activity is destroyed: its view model, which may outlive it, lets go of its handlers.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            ViewModel.AccessDenied -= OnViewModelAccessDenied;
+            ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            base.OnDestroy();
         }
 
         /// <summary>
