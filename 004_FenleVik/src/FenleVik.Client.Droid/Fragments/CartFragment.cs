@@ -38,6 +38,12 @@ namespace FenleVik.Client.Droid.Fragments
 
             return view;
         }
+
+        public override void OnDestroyView()
+        {
+            ViewModel.Error -= OnViewModelError;
+            base.OnDestroyView();
+        }
         
         private void OnViewModelError(object sender, CartViewModel.ErrorType error)
         {

@@ -43,6 +43,12 @@ namespace FenleVik.Client.Droid.Fragments
             return view;
         }
 
+        public override void OnDestroyView()
+        {
+            ViewModel.Error -= OnViewModelError;
+            base.OnDestroyView();
+        }
+
         private void OnViewModelError(object sender, TicketDetailsInfoViewModel.ErrorType error)
         {
             int id = 0;

@@ -24,6 +24,10 @@ namespace FenleVik.Client.Droid.Fragments
         protected override int MenuPosition => 4;
         protected override int TitleId => Resource.String.menu_my_account;
 
+        private IDisposable profileLoadedToken;
+        private IDisposable updateCustomerErrorToken;
+        private IDisposable signUpInfoErrorToken;
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -31,15 +35,23 @@ namespace FenleVik.Client.Droid.Fragments
 
             var myProfile = ViewModel;
 
-            ViewModel.WeakSubscribe(() => ViewModel.ProfileLoaded, (s, e) => OnCustomerProfileLoaded());
-            ViewModel.WeakSubscribe(() => ViewModel.UpdateCustomerError, (s, e) => ShowErrorMessage());
-            ViewModel.WeakSubscribe(() => ViewModel.SignUpInfoError, (s, e) => ShowFormError());
+            profileLoadedToken = ViewModel.WeakSubscribe(() => ViewModel.ProfileLoaded, (s, e) => OnCustomerProfileLoaded());
+            updateCustomerErrorToken = ViewModel.WeakSubscribe(() => ViewModel.UpdateCustomerError, (s, e) => ShowErrorMessage());
+            signUpInfoErrorToken = ViewModel.WeakSubscribe(() => ViewModel.SignUpInfoError, (s, e) => ShowFormError());
 
             var btnSelectBirthdate = view.FindViewById<LinearLayout>(Resource.Id.ll_signup_birthdate);
 
             btnSelectBirthdate.Click += OnBirthdateClick;
 
             return view;
+        }
+
+        public override void OnDestroyView()
+        {
+            profileLoadedToken.Dispose();
+            updateCustomerErrorToken.Dispose();
+            signUpInfoErrorToken.Dispose();
+            base.OnDestroyView();
         }
 
         private void OnBirthdateClick(object sender, EventArgs eventArgs)

@@ -27,6 +27,12 @@ namespace FenleVik.Client.Droid.Fragments
             return base.OnCreateView(inflater, container, savedInstanceState);
         }
 
+        public override void OnDestroyView()
+        {
+            ViewModel.DownloadInvoiceRequest -= OnDownloadInvoiceRequest;
+            base.OnDestroyView();
+        }
+
         public override void OnResume()
         {
             base.OnResume();

@@ -32,6 +32,12 @@ namespace FenleVik.Client.Droid.Fragments
             return view;
         }
 
+        public override void OnDestroyView()
+        {
+            ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+            base.OnDestroyView();
+        }
+
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(ViewModel.QrCodeContent))

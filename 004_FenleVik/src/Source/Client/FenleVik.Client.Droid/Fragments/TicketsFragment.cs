@@ -10,6 +10,7 @@ using FenleVik.Client.Droid.Widget;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Droid.Shared.Attributes;
 using MvvmCross.Droid.Support.V4;
+using System.Collections.Specialized;
 using System.Linq;
 
 namespace FenleVik.Client.Droid.Fragments
@@ -30,7 +31,7 @@ namespace FenleVik.Client.Droid.Fragments
             View view = base.OnCreateView(inflater, container, savedInstanceState);
             ViewPager = view.FindViewById<AutoHeightViewPager>(Resource.Id.pagerTickets);
 
-            ViewModel.Wallet.UsedTickets.CollectionChanged += (s, e) => UpdatePageViewer();
+            ViewModel.Wallet.UsedTickets.CollectionChanged += OnUsedTicketsChanged;
 
             if (ViewPager == null)
             {
@@ -48,6 +49,14 @@ namespace FenleVik.Client.Droid.Fragments
 
             return view;
         }
+
+        public override void OnDestroyView()
+        {
+            ViewModel.Wallet.UsedTickets.CollectionChanged -= OnUsedTicketsChanged;
+            base.OnDestroyView();
+        }
+
+        private void OnUsedTicketsChanged(object sender, NotifyCollectionChangedEventArgs e) => UpdatePageViewer();
 
         private void UpdatePageViewer()
         {

@@ -1,3 +1,4 @@
+using System;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -12,6 +13,8 @@ namespace FenleVik.Client.Droid.Fragments
     {
         protected override int FragmentId => Resource.Layout.fragment_ticket_details;
 
+        private IDisposable outOfDateToken;
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -25,9 +28,15 @@ namespace FenleVik.Client.Droid.Fragments
                 descarga.Visibility = ViewStates.Gone;
             }
 
-            ViewModel.WeakSubscribe(() => ViewModel.IsTicketOutOfDate, (s, e) => OnTicketOutOfDate());
+            outOfDateToken = ViewModel.WeakSubscribe(() => ViewModel.IsTicketOutOfDate, (s, e) => OnTicketOutOfDate());
 
             return view;
+        }
+
+        public override void OnDestroyView()
+        {
+            outOfDateToken.Dispose();
+            base.OnDestroyView();
         }
 
         public void OnTicketOutOfDate()
