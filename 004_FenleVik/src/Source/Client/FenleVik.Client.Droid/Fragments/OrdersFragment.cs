@@ -8,6 +8,8 @@ using FenleVik.Client.Core.ViewModels.Sale;
 using FenleVik.Client.Droid.Helpers;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Droid.Shared.Attributes;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 
 namespace FenleVik.Client.Droid.Fragments
 {
@@ -39,11 +41,11 @@ namespace FenleVik.Client.Droid.Fragments
             ViewModel.LoadOrders();
         }
 
-        private void OnDownloadInvoiceRequest(object sender, Core.Models.InvoiceInfo invoiceInfo)
+        private async void OnDownloadInvoiceRequest(object sender, Core.Models.InvoiceInfo invoiceInfo)
         {
             if ((int) Build.VERSION.SdkInt >= 23)
             {
-                ActivityCompat.RequestPermissions(Activity, new[] {Android.Manifest.Permission.WriteExternalStorage}, 0);
+                await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
             }
 
             var dm = (DownloadManager) Activity.GetSystemService(Android.Content.Context.DownloadService);
