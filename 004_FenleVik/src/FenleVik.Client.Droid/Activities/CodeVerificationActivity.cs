@@ -76,9 +76,9 @@ namespace FenleVik.Client.Droid.Activities
                 return;
             }
 
-            await ViewModel.Next.ExecuteAsync().ConfigureAwait(false);
-
             e.Handled = true;
+
+            await ViewModel.Next.ExecuteAsync().ConfigureAwait(false);
         }
 
         private void OnViewModelError(object sender, CodeVerificationViewModel.ErrorType error)

@@ -57,8 +57,8 @@ namespace FenleVik.Client.Droid.Helpers
                 }
                 else
                 {
-                    // Hide Dialog
-                    dialog.Hide();
+                    // Dismiss Dialog
+                    dialog.Dismiss();
                     dialog = null;
                 }
             }
