@@ -8,6 +8,8 @@ using FenleVik.Client.Core.ViewModels.Sale;
 using FenleVik.Client.Droid.Helpers;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Droid.Shared.Attributes;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 
 namespace FenleVik.Client.Droid.Fragments
 {
@@ -27,17 +29,23 @@ namespace FenleVik.Client.Droid.Fragments
             return base.OnCreateView(inflater, container, savedInstanceState);
         }
 
+        public override void OnDestroyView()
+        {
+            ViewModel.DownloadInvoiceRequest -= OnDownloadInvoiceRequest;
+            base.OnDestroyView();
+        }
+
         public override void OnResume()
         {
             base.OnResume();
             ViewModel.LoadOrders();
         }
 
-        private void OnDownloadInvoiceRequest(object sender, Core.Models.InvoiceInfo invoiceInfo)
+        private async void OnDownloadInvoiceRequest(object sender, Core.Models.InvoiceInfo invoiceInfo)
         {
             if ((int) Build.VERSION.SdkInt >= 23)
             {
-                ActivityCompat.RequestPermissions(Activity, new[] {Android.Manifest.Permission.WriteExternalStorage}, 0);
+                await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
             }
 
             var dm = (DownloadManager) Activity.GetSystemService(Android.Content.Context.DownloadService);
