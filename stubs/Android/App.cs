@@ -137,6 +137,8 @@ namespace Android.App
 
         public bool Cancelable { get; private set; } = true;
 
+        public bool IsShowing { get { lock (Device.Sync) return Device.Dialogs.Contains(this); } }
+
         public void SetTitle(string title) => Title = title;
 
         public void SetCancelable(bool flag) => Cancelable = flag;

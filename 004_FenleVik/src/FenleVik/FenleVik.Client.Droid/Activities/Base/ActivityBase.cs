@@ -26,6 +26,7 @@ namespace FenleVik.Client.Droid.Activities.Base
         private MvxSubscriptionToken closeToken;
         private BindableProgress accessDeniedProgress;
         private BindableProgress busyProgress;
+        private Android.App.AlertDialog connectionDialog;
 
         /// <summary>
         /// Activity constructor.
@@ -106,6 +107,10 @@ namespace FenleVik.Client.Droid.Activities.Base
             // Create progress indicator for busy flag
             busyProgress = BindableProgress.CreateAutoCancelable(this, ViewModel, x => x.IsBusy);
             busyProgress.SetMessage(LoadingMessageId);
+
+            //check if an network connection is required for this view
+            //and show the settings when it is missing
+            this.ConnectionRequired();
         }
 
         protected void SetActionBarButton(bool isEnable)
@@ -200,7 +205,7 @@ namespace FenleVik.Client.Droid.Activities.Base
         {
             //check if an network connection is required for this view
             //and show the settings when it is missing
-            if (ViewModel.IsConnectionRequired().Result)
+            if (ViewModel.IsConnectionRequired().Result && connectionDialog?.IsShowing != true)
             {
                 string title = this.Resources.GetString(Resource.String.Error_NetworkConnectionMissing_Title);
                 string message = this.Resources.GetString(Resource.String.Error_NetworkConnectionMissing);
@@ -213,7 +218,7 @@ namespace FenleVik.Client.Droid.Activities.Base
                     ViewModel.ShowHome.Execute();
                 });
 
-                builder.Show();
+                connectionDialog = builder.Show();
             }
         }
     }
