@@ -59,6 +59,8 @@ namespace FenleVik.Tests.Core
                 (TicketStatus.OutOfDate, T(TicketStatus.Used, ending: -1, validations: (91, 1))),
                 (TicketStatus.Activated, T(TicketStatus.RecentlyUsed, Type.TokenTicket, ending: -1, tokens: 2, validations: (91, 1))),
                 (TicketStatus.Activated, T(TicketStatus.Used, Type.DateTicket, ending: 1349, duration: 1440, validations: (91, 1))),
+                // only connections (token number zero) on the device: no journey start to count from
+                (TicketStatus.OutOfDate, T(TicketStatus.Used, validations: (10, 0))),
                 // expiry, and removal after the retention time
                 (TicketStatus.Expired, T(TicketStatus.Activated, expiration: -1)),
                 (TicketStatus.Expired, T(TicketStatus.RecentlyUsed, ending: 88, expiration: -1, validations: (2, 1))),

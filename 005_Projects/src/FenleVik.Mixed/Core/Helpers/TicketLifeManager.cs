@@ -101,7 +101,7 @@ namespace FenleVik.Core.Helpers
 
         public static DateTime GetLastValidationDateWithToken(this Ticket ticket)
         {
-            if (ticket.Validations != null && ticket.Validations.Count != 0)
+            if (ticket.Validations != null && ticket.Validations.Any(x => x.TokenNumber != 0))
             {
                 return ticket.Validations.Where(x => x.TokenNumber != 0).Max(x => x.DeviceDate);
             }
