@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using FenleVik.Core.Helpers;
 using FenleVik.Data.Tickets;
@@ -49,6 +50,23 @@ namespace FenleVik.Tests.Core
             Assert.Equal((TimeSpan.FromDays(14), 1, TicketStatus.RecentlyUsed), (tickets[1].Duration, tickets[1].TokenCount, tickets[1].Status));
             Assert.Equal((TimeSpan.FromMinutes(90), 1, TicketStatus.OutOfDate), (tickets[2].Duration, tickets[2].TokenCount, tickets[2].Status));
             Assert.Equal(Ticket.TicketType.Multiple, tickets[0].Type);
+        }
+
+        [Fact]
+        public void Ticket_ToLocal_ReadsTheServersDotCoordinatesOnACommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("fr-FR");
+                var validation = Mapper.ToLocal(new[] { new Remote.Ticket { Id = 1, Validations = new[] { new Remote.Validation { Latitude = "48.8566", Longitude = "2.3522", TokenNumber = 1 } } } })
+                    .Single().Validations.Single();
+                Assert.Equal((48.8566, 2.3522), (validation.Latitude, validation.Longitude));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -253,7 +254,7 @@ namespace FenleVik.Business.Services
         {
             var localValidations = await db.GetAll<Validation>(cancellationToken).ConfigureAwait(false);
             var validationsToSync = localValidations.Where(x => !x.IsSynchronized).OrderBy(x => x.DeviceDate).ToList();
-            var validationsToSyncAsModel = validationsToSync.Select(x => new ValidationInfo(x.Latitude.ToString(), x.Longitude.ToString(), x.DeviceDate, x.TokenNumber, x.TicketId)).ToList();
+            var validationsToSyncAsModel = validationsToSync.Select(x => new ValidationInfo(x.Latitude.ToString(CultureInfo.InvariantCulture), x.Longitude.ToString(CultureInfo.InvariantCulture), x.DeviceDate, x.TokenNumber, x.TicketId)).ToList();
 
             await apiService.FenleVik.Ticket.Validate(validationsToSyncAsModel, AppSettings.AuthToken, cancellationToken).ConfigureAwait(false);
 
@@ -274,7 +275,7 @@ namespace FenleVik.Business.Services
         /// <param name="cancellationToken"></param>
         private async Task SynchronizeValidation(Validation validation, CancellationToken cancellationToken = default(CancellationToken))
         {
-            var validationInfo = new ValidationInfo(validation.Latitude.ToString(), validation.Longitude.ToString(), validation.DeviceDate, validation.TokenNumber, 0);
+            var validationInfo = new ValidationInfo(validation.Latitude.ToString(CultureInfo.InvariantCulture), validation.Longitude.ToString(CultureInfo.InvariantCulture), validation.DeviceDate, validation.TokenNumber, 0);
 
             await apiService.FenleVik.Ticket.Validate(validation.TicketId, validationInfo, AppSettings.AuthToken, cancellationToken).ConfigureAwait(false);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using FenleVik.Data;
 using FenleVik.Data.Cart;
@@ -303,8 +304,8 @@ namespace FenleVik.Core.Helpers
 
         private static Validation ToLocal(this ApiValidation other, int ticketId)
         {
-            double.TryParse(other.Latitude, out var latitude);
-            double.TryParse(other.Longitude, out var longitude);
+            double.TryParse(other.Latitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude);
+            double.TryParse(other.Longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude);
 
             return new Validation
             {
