@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
@@ -36,6 +37,8 @@ namespace FenleVik.Tests.App
             Assert.Equal(new[] { "", "Time remaining", "Time remaining", "Validated on", "Expired on" },
                 new[] { TicketStatus.Idle, TicketStatus.RecentlyUsed, TicketStatus.Used, TicketStatus.OutOfDate, TicketStatus.Expired }.Select(s => Convert("RemainingText", s)));
             Assert.Equal(("2.50 €", ""), (Convert("PriceValue", 2.5, "Currency"), Convert("PriceValue", 2.5)));
+            var afternoon = new DateTime(2026, 12, 11, 15, 30, 0, DateTimeKind.Local);
+            Assert.Equal(("15h30", "15h30"), (Convert("TimeFormat", afternoon), Convert("TimeFormatMs", afternoon)));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace FenleVik.Core.Converters
                 return string.Empty;
 
             if (value is DateTime)
-                return ((DateTime)value).ToLocalTime().ToString(@"hh\hmm");
+                return ((DateTime)value).ToLocalTime().ToString(@"HH\hmm");
 
             if (value is TimeSpan)
                 return ((TimeSpan)value).ToString(@"hh\h\ mm\m\ ss\s\ fff\m\s");
