@@ -170,7 +170,7 @@ namespace FenleVik.Core.Helpers
             }
             else if (ticket.EndingDate != default(DateTime) && Now.DateTime > ticket.EndingDate)
             {
-                ticket.Status = Now.DateTime > ticket.EndingDate ? TicketStatus.Expired : TicketStatus.OutOfDate;
+                ticket.Status = TicketStatus.OutOfDate;
             }
         }
 
