@@ -128,15 +128,18 @@ namespace FenleVik.Core.Helpers
 
         private void OnTick()
         {
-            if (remainingTicks == 0)
+            lock (TimerLock)
             {
-                StopTimer();
-                return;
-            }
+                if (remainingTicks == 0)
+                {
+                    StopTimer();
+                    return;
+                }
 
-            if (remainingTicks > 0)
-            {
-                remainingTicks--;
+                if (remainingTicks > 0)
+                {
+                    remainingTicks--;
+                }
             }
 
             Task.Run(async () =>
