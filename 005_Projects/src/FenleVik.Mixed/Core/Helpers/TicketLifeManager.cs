@@ -101,7 +101,7 @@ namespace FenleVik.Core.Helpers
 
         public static DateTime GetLastValidationDateWithToken(this Ticket ticket)
         {
-            if (ticket.Validations != null && ticket.Validations.Count != 0)
+            if (ticket.Validations != null && ticket.Validations.Any(x => x.TokenNumber != 0))
             {
                 return ticket.Validations.Where(x => x.TokenNumber != 0).Max(x => x.DeviceDate);
             }
@@ -170,7 +170,7 @@ namespace FenleVik.Core.Helpers
             }
             else if (ticket.EndingDate != default(DateTime) && Now.DateTime > ticket.EndingDate)
             {
-                ticket.Status = Now.DateTime > ticket.EndingDate ? TicketStatus.Expired : TicketStatus.OutOfDate;
+                ticket.Status = TicketStatus.OutOfDate;
             }
         }
 
