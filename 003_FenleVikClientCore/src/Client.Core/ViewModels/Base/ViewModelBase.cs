@@ -221,8 +221,15 @@ namespace FenleVik.Client.Core.ViewModels.Base
             {
                 Dispatcher.RequestMainThreadAction(() =>
                 {
-                    action();
-                    tcs.TrySetResult(true);
+                    try
+                    {
+                        action();
+                        tcs.TrySetResult(true);
+                    }
+                    catch (Exception e)
+                    {
+                        tcs.TrySetException(e);
+                    }
                 });
             }
             else
@@ -240,8 +247,15 @@ namespace FenleVik.Client.Core.ViewModels.Base
             {
                 Dispatcher.RequestMainThreadAction(async () =>
                 {
-                    await func().ConfigureAwait(false);
-                    tcs.TrySetResult(true);
+                    try
+                    {
+                        await func().ConfigureAwait(false);
+                        tcs.TrySetResult(true);
+                    }
+                    catch (Exception e)
+                    {
+                        tcs.TrySetException(e);
+                    }
                 });
             }
             else
