@@ -292,9 +292,11 @@ namespace FenleVik.Client.Core.ViewModels.Sale
                 {
                     await customerService.DeleteCard(cancellationToken);
                 }).ConfigureAwait(false);
+                DoesSavedCardExist = false;
             }
             catch (Api.Exceptions.Customer.CardNotFoundException)
             {
+                DoesSavedCardExist = false;
                 return;
             }
             catch (FenleVikNetworkException)
@@ -308,10 +310,6 @@ namespace FenleVik.Client.Core.ViewModels.Sale
             catch (FenleVikApiException)
             {
                 OnError(ErrorType.Unknown);
-            }
-            finally
-            {
-                DoesSavedCardExist = false;
             }
         }
     }
