@@ -155,10 +155,12 @@ namespace FenleVik.Client.Core.ViewModels.User
             }
             catch (FenleVikJsonException ex)
             {
+                SetErrorOnUi(UpdateCustomerError.AccessDeniedException);
             }
             catch (FenleVikApiException ex)
             {
                 // Fail safe
+                SetErrorOnUi(UpdateCustomerError.AccessDeniedException);
             }
 
             // Check errors
@@ -286,9 +288,11 @@ namespace FenleVik.Client.Core.ViewModels.User
                 }
                 catch (FenleVikJsonException ex)
                 {
+                    SetErrorOnUi(UpdateCustomerError.AccessDeniedException);
                 }
                 catch (FenleVikApiException ex)
                 {
+                    SetErrorOnUi(UpdateCustomerError.AccessDeniedException);
                 }
 
                 if (loginSuccess)
