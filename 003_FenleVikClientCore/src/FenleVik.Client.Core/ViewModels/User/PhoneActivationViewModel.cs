@@ -172,20 +172,21 @@ namespace FenleVik.Client.Core.ViewModels.User
             else
                 await Task.Run(async () =>
                 {
-                    await UpdateParameters(cancellationToken).ConfigureAwait(false);
-                    await RequestCode(cancellationToken).ConfigureAwait(false);
+                    if (await UpdateParameters(cancellationToken).ConfigureAwait(false))
+                        await RequestCode(cancellationToken).ConfigureAwait(false);
                 }, cancellationToken).ConfigureAwait(false);
         }
 
         /// <summary>
-        /// Update parameters via service.
+        /// Update parameters via service; returns false when the update failed.
         /// </summary>
-        private async Task UpdateParameters(System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        private async Task<bool> UpdateParameters(System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             try
             {
                 // Send request
                 await parameterService.Update(cancellationToken).ConfigureAwait(false);
+                return true;
             }
             catch (FenleVikJsonException ex)
             {
@@ -202,6 +203,7 @@ namespace FenleVik.Client.Core.ViewModels.User
                 OnError(PhoneActivationError.Unknown);
                 IsBusy = false;
             }
+            return false;
         }
 
 
