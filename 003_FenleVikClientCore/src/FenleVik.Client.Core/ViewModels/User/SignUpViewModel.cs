@@ -185,7 +185,11 @@ namespace FenleVik.Client.Core.ViewModels.User
             {
                 var result = await Task.Run(async () => await customerService.GetDistantProfiles().ConfigureAwait(false)).ConfigureAwait(false);
                 profiles = result.ToList();
-                SignUpInfo.Profile = profiles.First(p => p.DefaultProfile);
+                var defaultProfile = profiles.FirstOrDefault(p => p.DefaultProfile);
+                if (defaultProfile != null)
+                {
+                    SignUpInfo.Profile = defaultProfile;
+                }
             }
             catch (FenleVikJsonException) { }
             catch (FenleVikApiException) { }
@@ -422,8 +426,8 @@ namespace FenleVik.Client.Core.ViewModels.User
                     {
                         NotifyUnauthorizedException();
                     }
-                    catch (FenleVikJsonException) { }
-                    catch (FenleVikApiException) { }
+                    catch (FenleVikJsonException) { SetErrorOnUi(SignUpError.UNKNOWN_ERR); }
+                    catch (FenleVikApiException) { SetErrorOnUi(SignUpError.UNKNOWN_ERR); }
 
                     if (loginSuccess)
                     {
