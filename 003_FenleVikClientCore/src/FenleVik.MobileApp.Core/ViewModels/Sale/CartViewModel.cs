@@ -290,16 +290,16 @@ namespace FenleVik.Client.Core.ViewModels.Sale
 
         private void UpdateTotal(bool refresh = true)
         {
-            double total = 0;
-
-            if (Entries != null && Entries.Any())
-            {
-                total = Entries.Sum(entryVm =>
-                    entryVm.Profiles.Sum(profileVm => profileVm.ProductInfo.Price * profileVm.Quantity));
-            }
-
             InvokeOnMainThread(() =>
             {
+                double total = 0;
+
+                if (Entries != null && Entries.Any())
+                {
+                    total = Entries.Sum(entryVm =>
+                        entryVm.Profiles.Sum(profileVm => profileVm.ProductInfo.Price * profileVm.Quantity));
+                }
+
                 Total = total;
 
                 if (refresh)
