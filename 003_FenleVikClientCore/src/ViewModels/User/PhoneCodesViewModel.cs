@@ -156,7 +156,7 @@ namespace FenleVik.Client.Core.ViewModels.User
             else
             {
                 //Case insenstive search
-                query = countries.Where(country => country.Name.IndexOf(SearchQuery,
+                query = countries?.Where(country => country.Name.IndexOf(SearchQuery,
                         StringComparison.OrdinalIgnoreCase) > -1);
             }
 
