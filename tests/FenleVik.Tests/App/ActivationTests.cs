@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using FenleVik.Client.Core.ViewModels;
 using FenleVik.Client.Core.ViewModels.User;
 using FenleVik.Core.Helpers;
+using Plugin.Connectivity;
 using Xunit;
 
 namespace FenleVik.Tests.App
@@ -34,6 +35,7 @@ namespace FenleVik.Tests.App
             Assert.Equal("Belgique", Assert.Single(((PhoneCodesViewModel)AppHost.ViewModel).Countries).Name);
 
             app.Do("tap SelectCountry Countries[0]");
+            Assert.DoesNotContain(AppHost.Listeners(CrossConnectivity.Current, "ConnectivityChanged"), l => l is PhoneCodesViewModel);
             var activation = Assert.IsType<PhoneActivationViewModel>(AppHost.ViewModel);
             Assert.Equal("+32", activation.Country.PhoneCode);
             app.Do("set PhoneNumber 41234567");

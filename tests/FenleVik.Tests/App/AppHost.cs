@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -70,6 +71,10 @@ namespace FenleVik.Tests.App
             Until(() => ViewModel is T vm && (ready == null || ready(vm)));
             return Assert.IsType<T>(ViewModel);
         }
+
+        /// <summary>The objects whose handlers the event <paramref name="name"/> of <paramref name="source"/> holds.</summary>
+        public static object[] Listeners(object source, string name) =>
+            (source.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source) as Delegate)?.GetInvocationList().Select(d => d.Target).ToArray() ?? new object[0];
 
         /// <summary>Activates the phone with the SMS code the server sent, and lands on the sign-up choice.</summary>
         public void Activate(string number = "612345678")

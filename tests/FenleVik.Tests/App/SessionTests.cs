@@ -13,6 +13,7 @@ using FenleVik.Client.Core.ViewModels.User;
 using FenleVik.Client.Droid.Activities;
 using FenleVik.Core.Helpers;
 using MvvmCross.Platform;
+using Plugin.Connectivity;
 using Xunit;
 using static FenleVik.Tests.App.AppHost;
 
@@ -75,6 +76,12 @@ namespace FenleVik.Tests.App
             Shown<TicketsViewModel>(app, "tap ShowMyTickets");
             Shown<HomeViewModel>(app, "menu Home");
             Shown<CatalogViewModel>(app, "tap ShowCatalog");
+
+            // The pages left and the main screen shown again keep no handler on the services
+            var main = ((MainActivity)Device.TopActivity).ViewModel;
+            Assert.Equal(new object[] { main }, Listeners(Mvx.Resolve<ISaleService>(), "CartUpdated").OfType<MainViewModel>());
+            Assert.Equal(new object[] { main }, Listeners(Mvx.Resolve<ITimedUpdateService>(), "TicketsUpdated").OfType<MainViewModel>());
+            Assert.Equal(new[] { typeof(TicketsViewModel), typeof(CatalogViewModel) }, Listeners(CrossConnectivity.Current, "ConnectivityChanged").Select(l => l.GetType()));
         }
 
         [Fact]

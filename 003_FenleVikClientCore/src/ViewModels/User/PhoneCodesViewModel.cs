@@ -31,7 +31,6 @@ namespace FenleVik.Client.Core.ViewModels.User
             this.customerService = customerService;
 
             Countries = new ObservableCollection<Country>();
-            CrossConnectivity.Current.ConnectivityChanged += OnConnectivityChanged;
         }
 
         public ObservableCollection<Country> Countries { get; private set; }
@@ -127,6 +126,18 @@ namespace FenleVik.Client.Core.ViewModels.User
                 Countries.AddRange(countries);
                 State = ViewState.Visible;
             }).ConfigureAwait(false);
+        }
+
+        public override void OnVisible()
+        {
+            base.OnVisible();
+            CrossConnectivity.Current.ConnectivityChanged += OnConnectivityChanged;
+        }
+
+        public override void OnHidden()
+        {
+            base.OnHidden();
+            CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
         }
 
         private void OnConnectivityChanged(object sender, ConnectivityChangedEventArgs e)

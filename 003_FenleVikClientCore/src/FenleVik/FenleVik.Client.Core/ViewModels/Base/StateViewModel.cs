@@ -18,7 +18,6 @@ namespace FenleVik.Client.Core.ViewModels.Base
         protected StateViewModel()
         {
             State = ViewState.Visible;
-            CrossConnectivity.Current.ConnectivityChanged += OnConnectivityChanged;
         }
 
         public bool IsLoading => State == ViewState.Loading;
@@ -46,6 +45,18 @@ namespace FenleVik.Client.Core.ViewModels.Base
                     RaisePropertyChanged(() => IsEmpty);
                 });
             }
+        }
+
+        public override void OnVisible()
+        {
+            base.OnVisible();
+            CrossConnectivity.Current.ConnectivityChanged += OnConnectivityChanged;
+        }
+
+        public override void OnHidden()
+        {
+            base.OnHidden();
+            CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
         }
 
         protected virtual async void OnConnectivityChanged(object sender, ConnectivityChangedEventArgs e)

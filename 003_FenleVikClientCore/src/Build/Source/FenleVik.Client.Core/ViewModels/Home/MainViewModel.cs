@@ -109,12 +109,21 @@ namespace FenleVik.Client.Core.ViewModels
             ShowViewModel<LogInViewModel>();
         }
 
-        public override void OnVisible()
+        public override async void OnVisible()
         {
             base.OnVisible();
             TimedUpdateService.TicketsUpdated += OnTicketsUpdated;
             TimedUpdateService.CartUpdated += OnCartUpdated;
             saleService.CartUpdated += OnCartUpdated;
+            await UpdateCartCount().ConfigureAwait(false);
+        }
+
+        public override void OnHidden()
+        {
+            base.OnHidden();
+            TimedUpdateService.TicketsUpdated -= OnTicketsUpdated;
+            TimedUpdateService.CartUpdated -= OnCartUpdated;
+            saleService.CartUpdated -= OnCartUpdated;
         }
 
         public void ShowMyOrders()
