@@ -9,9 +9,11 @@ using FenleVik.Client.Core.ViewModels.Catalog;
 using FenleVik.Client.Core.ViewModels.Sale;
 using FenleVik.Client.Core.ViewModels.User;
 using FenleVik.Client.Droid.Activities;
+using FenleVik.Core.Helpers;
 using MvvmCross.Droid.Views;
 using Xunit;
 using static FenleVik.Tests.App.AppHost;
+using Remote = FenleVik.Api.Models;
 
 namespace FenleVik.Tests.App
 {
@@ -115,6 +117,22 @@ namespace FenleVik.Tests.App
 
             app.Do("tap Profiles[1].Increase", "tap Profiles[1].Increase", "tap AddToCart");
             AssertCart(17.6, "Single ticket: Full fare ×2", "Book of 10: Reduced fare ×2");
+        }
+
+        [Fact]
+        public async Task AddToCart_CustomerWithoutFare_TakesTheProductsDefaultFare()
+        {
+            await using var app = new AppHost();
+            app.Activate();
+            var ann = new Remote.Customer { Username = "ann", Mail = "ann@example.com", Password = "secret12" };
+            app.Server.State.Locked(() => app.Server.State.SignUp(AppSettings.Uuid, ann));
+            ann.Profiles = new Remote.Profile[0];
+            app.Do("tap LogIn", "set Username ann", "set Password secret12", "tap LogIn");
+            Shown<HomeViewModel>(_ => true);
+            app.Do("tap ShowCatalog", "tap Categories[0].SubmitCategory");
+            Shown<ProductsViewModel>(p => p.Products.Count == 3);
+            app.Do("tap Products[0].AddToCart");
+            AssertCart(1.65, "Single ticket: Full fare ×1");
         }
 
         [Fact]

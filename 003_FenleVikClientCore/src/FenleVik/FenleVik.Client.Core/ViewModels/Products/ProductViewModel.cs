@@ -40,7 +40,7 @@ namespace FenleVik.Client.Core.ViewModels.Catalog
         private async Task AddToCartImpl()
         {
             var customer = await customerService.GetCustomer(true).ConfigureAwait(false);
-            var profileId = (await offerService.GetProfilesFromProduct(Product.Id).ConfigureAwait(false)).ToList().Where(x => x.Id == customer.Profiles.First().Id).Select(x => x.Id).DefaultIfEmpty(Product.DefaultProfileId).First();
+            var profileId = (await offerService.GetProfilesFromProduct(Product.Id).ConfigureAwait(false)).ToList().Where(x => x.Id == customer?.Profiles?.FirstOrDefault()?.Id).Select(x => x.Id).DefaultIfEmpty(Product.DefaultProfileId).First();
             var cartSelectedEntries = new CartEntry(Product.Id, profileId, 1);
 
             await saleService.AddToCart(cartSelectedEntries, this).ConfigureAwait(false);
