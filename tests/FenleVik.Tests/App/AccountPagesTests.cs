@@ -85,12 +85,12 @@ namespace FenleVik.Tests.App
             Assert.Contains("[error] This e-mail address cannot be used.", app.Do("set SignUpInfo.Birthdate 1990-01-01", "tap Save"));
 
             var token = AppSettings.AuthToken;
-            var seen = app.Do("set SignUpInfo.Mail Ann@Example.org", "tap ProfileChanged Profiles[1]", "tap Save");
+            var seen = app.Do("set SignUpInfo.Mail Ann@Example.info", "tap ProfileChanged Profiles[1]", "tap Save");
             Assert.Contains("[screen] AppInitializationActivity", seen);
             Shown<HomeViewModel>(_ => true);
             Assert.NotEqual(token, AppSettings.AuthToken);
             var saved = await api.Customer.Get(AppSettings.AuthToken);
-            Assert.Equal(("Ann", "ann@example.org", 2), (saved.FirstName, saved.Mail, saved.Profiles.Single().Id));
+            Assert.Equal(("Ann", "ann@example.info", 2), (saved.FirstName, saved.Mail, saved.Profiles.Single().Id));
             var local = await Mvx.Resolve<ICustomerService>().GetCustomer(localOnly: true);
             Assert.Equal(2, local.Profiles.Single().Id);
         }

@@ -28,7 +28,7 @@ namespace FenleVik.Tests.App
             await using var app = new AppHost();
             app.Activate();
             app.Do("tap SignUp", "tap ProfileChanged Profiles[1]", "set SignUpInfo.FirstName Bob", "set SignUpInfo.LastName Ray",
-                "set SignUpInfo.Mail Bob@Example.com", "set SignUpInfo.Username bob", "set SignUpInfo.Password secret12",
+                "set SignUpInfo.Mail Bob@Example.info", "set SignUpInfo.Username bob", "set SignUpInfo.Password secret12",
                 "set SignUpInfo.Password2 secret12", "set IsTermsAccepted true", "tap Save");
             Shown<HomeViewModel>();
             Assert.Equal("bob", AppSettings.Username);

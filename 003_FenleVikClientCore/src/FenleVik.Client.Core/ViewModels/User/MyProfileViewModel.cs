@@ -193,8 +193,8 @@ namespace FenleVik.Client.Core.ViewModels.User
             // Init UI elements
             customer.Phone = AppSettings.PhoneNumber;
             SignUpInfo.Customer = customer;
-            SignUpInfo.Profile = customer.Profiles?.First();
-            ProfileLoaded = customer.Profiles?.First();
+            SignUpInfo.Profile = customer.Profiles?.FirstOrDefault();
+            ProfileLoaded = customer.Profiles?.FirstOrDefault();
         }
 
         private void ProfileChangedImpl(Profile profile)
@@ -372,7 +372,7 @@ namespace FenleVik.Client.Core.ViewModels.User
             }
 
             var emailRegEx = new Regex(
-                    @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                    @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
 
             if (emailRegEx.Match(emailaddress).Success)
             {

@@ -269,7 +269,7 @@ namespace FenleVik.Client.Core.ViewModels.User
                 SignUpInfo.Mail = emailaddress;
             }
 
-            Regex rr = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            Regex rr = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
             Match regexmatch = rr.Match(emailaddress);
 
             if (regexmatch.Success)
