@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -35,6 +36,12 @@ namespace FenleVik.Tests.App
         public static object TopView => (object)Device.TopFragment ?? Device.TopActivity;
 
         public static object ViewModel => (TopView as IMvxAndroidView)?.ViewModel;
+
+        /// <summary>All the app and the phone printed so far.</summary>
+        public string Output { get { lock (output) return output.ToString(); } }
+
+        /// <summary>The server's one account.</summary>
+        public Account Account => ((List<Account>)typeof(ServerState).GetField("accounts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server.State)).Single();
 
         /// <summary>The code of the last SMS the server sent.</summary>
         public string SmsCode => Server.State.Otps.Values.Last().Code;

@@ -55,10 +55,7 @@ namespace FenleVik.Tests.App
             Then("tap ShowTickets", vm => vm is TicketsViewModel t && !t.IsLoading && t.Wallet.IdleTickets.Count == 1);
         }
 
-        private static Account Account(AppHost app) =>
-            ((List<Account>)typeof(ServerState).GetField("accounts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.Server.State)).Single();
-
-        private static Remote.Ticket ServerTicket(AppHost app) => Account(app).Tickets.Single();
+        private static Remote.Ticket ServerTicket(AppHost app) => app.Account.Tickets.Single();
 
         /// <summary>Taps without waiting for the phone to be idle (the details screen's timers never let it be), then waits for the condition.</summary>
         private static void TapUntil(string line, Func<bool> until)
@@ -172,10 +169,10 @@ namespace FenleVik.Tests.App
             var fields = content.Split(';');
             var server = ServerTicket(app);
             string validated = server.Validations.Single().DeviceValidationDate.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
-            Assert.Equal(new[] { server.Id.ToString(), "3", "1", Account(app).Customer.PublicKey, server.Sign, validated, validated, "1" }, fields.Take(8));
+            Assert.Equal(new[] { server.Id.ToString(), "3", "1", app.Account.Customer.PublicKey, server.Sign, validated, validated, "1" }, fields.Take(8));
             using (var key = ECDsa.Create())
             {
-                key.ImportFromPem(Account(app).Customer.PublicKey);
+                key.ImportFromPem(app.Account.Customer.PublicKey);
                 Assert.True(key.VerifyData(Encoding.UTF8.GetBytes(content.Substring(0, content.LastIndexOf(';'))), Convert.FromBase64String(fields[9]),
                     HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence));
             }
@@ -193,6 +190,30 @@ namespace FenleVik.Tests.App
             TapUntil("tap InfoViewModel.Revalidate", () => Connection() != null && details.QrcodeViewModel.QrCodeContent.Split(';')[6] == Connection() && Drawn() == details.QrcodeViewModel.QrCodeContent);
             Assert.Equal(new[] { 1, 0 }, ServerTicket(app).Validations.Select(v => v.TokenNumber));
             FenleVik.Phone.Program.Do("back");
+        }
+
+        [Fact]
+        public async Task TicketGoneFromTheDevice_DetailsKeepShowingIt_WalletWithoutItsProductShowsTheError()
+        {
+            await using var app = new AppHost();
+            BuyWelcome(app);
+            app.Do("tap Wallet.IdleTickets[0].Validate", "tap Next", "tap Validate");
+            var details = ShowDetails();
+            lock (app.Server.State)
+                ServerTicket(app).Id += 1000;
+            await Mvx.Resolve<ITimedUpdateService>().ForceAsync();
+            var remaining = details.InfoViewModel.RemainingTime;
+            Assert.True(SpinWait.SpinUntil(() => details.InfoViewModel.RemainingTime < remaining, 5000));
+            FenleVik.Phone.Program.Do("back");
+            Wallet();
+
+            // The catalogue no longer holds the ticket's product
+            app.Server.State.Data.Catalog[0].Products = app.Server.State.Data.Catalog[0].Products.Where(p => p.Id != 3).ToList();
+            app.Server.State.Data.LastModificationDate = DateTime.UtcNow;
+            await Mvx.Resolve<ITimedUpdateService>().ForceAsync();
+            app.Do("tap ShowHome", "tap ShowMyTickets");
+            Assert.True(Wallet().IsLoadingError);
+            Assert.DoesNotContain("[crash]", app.Output);
         }
 
         [Fact]

@@ -88,7 +88,7 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
 
         public void CancelCommands()
         {
-            if (InfoViewModel.Revalidate.IsRunning)
+            if (InfoViewModel != null && InfoViewModel.Revalidate.IsRunning)
             {
                 InfoViewModel.Revalidate.Cancel();
             }
@@ -199,7 +199,14 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
         {
             if (Ticket != null)
             {
-                await RefreshTicket(Ticket.Id).ConfigureAwait(true);
+                try
+                {
+                    await RefreshTicket(Ticket.Id).ConfigureAwait(true);
+                }
+                catch (Exception)
+                {
+                    // Not read this time: the ticket shown stays until the next tick
+                }
                 Update();
                 SetPreviousState();
                 if (!TicketLifeManager.IsUsed(Ticket, true))

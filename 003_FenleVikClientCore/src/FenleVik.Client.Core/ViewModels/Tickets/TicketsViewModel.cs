@@ -109,7 +109,14 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
 
         private async void OnTicketsUpdated(object sender, IEnumerable<Ticket> tickets)
         {
-            await SetTickets(tickets).ConfigureAwait(false);
+            try
+            {
+                await SetTickets(tickets).ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                State = ViewState.Error;
+            }
         }
 
         private async Task SetTickets(IEnumerable<Ticket> data)
@@ -149,8 +156,15 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
             State = ViewState.Loading;
             InvokeOnMainThread(() => Wallet.Clear());
 
-            var tickets = await GetTickets().ConfigureAwait(false);
-            await SetTickets(tickets).ConfigureAwait(false);
+            try
+            {
+                var tickets = await GetTickets().ConfigureAwait(false);
+                await SetTickets(tickets).ConfigureAwait(false);
+            }
+            catch (Exception)
+            {
+                State = ViewState.Error;
+            }
         }
 
         private async Task<IEnumerable<Ticket>> GetTickets()
