@@ -6,6 +6,7 @@ using FenleVik.Client.Core.Models;
 using FenleVik.Client.Core.ViewModels;
 using FenleVik.Client.Core.ViewModels.Sale;
 using FenleVik.Client.Core.ViewModels.Tickets;
+using FenleVik.Client.Droid.Activities.Sale;
 using Xunit;
 using static FenleVik.Tests.App.AppHost;
 
@@ -80,6 +81,14 @@ namespace FenleVik.Tests.App
             app.Do("tap Next Types[1]");
             AssertCompleted(PaymentStatus.Done, "Payment accepted");
             AssertBought(app);
+
+            // The session ends while the card is paid: the purchase is still shown done
+            app.Do("tap AddNew", "tap SubmitCategory Categories[0]", "tap AddToCart Products[0]", "tap Buy");
+            Action<object> expire = view => { if (view is PaymentActivity) app.Server.State.TokenLifetime = TimeSpan.Zero; };
+            Device.Shown += expire;
+            app.Do("tap Next Types[1]");
+            Device.Shown -= expire;
+            AssertCompleted(PaymentStatus.Done, "Payment accepted");
         }
 
         [Fact]
@@ -94,11 +103,21 @@ namespace FenleVik.Tests.App
             var seen = app.Do("tap ShowCart", "tap AddNew", "tap SubmitCategory Categories[0]", "tap AddToCart Products[0]", "tap Buy", "show");
             Assert.Matches(@"#SavedCard_Information: VISA +\*+\d\d +\d+/\d{4}", seen);
 
+            // A stored card date that does not read as MMyy: no saved card is offered
+            string date = app.Account.Customer.CardDate;
+            app.Account.Customer.CardDate = "12/27";
+            app.Do("back", "tap Buy");
+            var means = Assert.IsType<PaymentMeanViewModel>(AppHost.ViewModel);
+            Until(() => !means.DoesSavedCardExist);
+            Assert.False(means.DoesSavedCardExist);
+            app.Account.Customer.CardDate = date;
+            app.Do("back", "tap Buy");
+
             Assert.Contains("[toast] The payment is not complete.", app.Do("tap UseSavedCardForPurchase"));
             AssertCompleted(PaymentStatus.Refused, "Payment not completed");
 
             app.Do("tap ShowCart", "tap Buy", "tap ShowWarningDeleteCard", "press oui");
-            var means = Assert.IsType<PaymentMeanViewModel>(AppHost.ViewModel);
+            means = Assert.IsType<PaymentMeanViewModel>(AppHost.ViewModel);
             Until(() => !means.DoesSavedCardExist);
             app.Do("back", "tap Buy");
             Assert.False(Assert.IsType<PaymentMeanViewModel>(AppHost.ViewModel).DoesSavedCardExist);

@@ -140,7 +140,18 @@ namespace FenleVik.Client.Core.ViewModels.Sale
         protected override async void Initialize(int param)
         {
             this.amount = param;
-            await GetCustomerCard().ConfigureAwait(true);
+            try
+            {
+                await GetCustomerCard().ConfigureAwait(true);
+            }
+            catch (FenleVikApiException)
+            {
+                DoesSavedCardExist = false;
+            }
+            catch (FormatException)
+            {
+                DoesSavedCardExist = false;
+            }
         }
 
         private async Task NextImpl(PaymentTypeViewModel item, CancellationToken cancellationToken)

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using FenleVik.Api.Exceptions;
 using FenleVik.Business.Services;
 using FenleVik.Client.Core.Models;
 using FenleVik.Client.Core.ViewModels.Base;
@@ -55,10 +56,17 @@ namespace FenleVik.Client.Core.ViewModels.Sale
             if (urlToParse.StartsWith(SUCCESS, StringComparison.OrdinalIgnoreCase))
             {
                 IsBusy = true;
-                await offerService.CheckCatalogUpdateNeeded().ConfigureAwait(false);
-                await saleService.SaveAndClearCart(this).ConfigureAwait(false);
-                await customerService.GetCustomer().ConfigureAwait(false);
-                await TimedUpdateService.ForceAsync().ConfigureAwait(false);
+                try
+                {
+                    await offerService.CheckCatalogUpdateNeeded().ConfigureAwait(false);
+                    await saleService.SaveAndClearCart(this).ConfigureAwait(false);
+                    await customerService.GetCustomer().ConfigureAwait(false);
+                    await TimedUpdateService.ForceAsync().ConfigureAwait(false);
+                }
+                catch (FenleVikApiException)
+                {
+                    // The payment is done: what could not be refreshed now is on the next update
+                }
                 ShowViewModelParam<PurchaseCompletedViewModel, Models.PaymentStatus>(Models.PaymentStatus.Done);
                 IsBusy = false;
             }
