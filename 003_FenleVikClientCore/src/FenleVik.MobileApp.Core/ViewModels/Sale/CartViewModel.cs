@@ -269,6 +269,7 @@ namespace FenleVik.Client.Core.ViewModels.Sale
             }
             catch (FenleVikNetworkException )
             {
+                await InvokeOnMainThreadAsync(() => IsCartEmpty = true).ConfigureAwait(false);
                 OnError(ErrorType.Network);
                 return;
             }
