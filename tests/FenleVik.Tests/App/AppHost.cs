@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -34,6 +36,12 @@ namespace FenleVik.Tests.App
         public static object TopView => (object)Device.TopFragment ?? Device.TopActivity;
 
         public static object ViewModel => (TopView as IMvxAndroidView)?.ViewModel;
+
+        /// <summary>All the app and the phone printed so far.</summary>
+        public string Output { get { lock (output) return output.ToString(); } }
+
+        /// <summary>The server's one account.</summary>
+        public Account Account => ((List<Account>)typeof(ServerState).GetField("accounts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Server.State)).Single();
 
         /// <summary>The code of the last SMS the server sent.</summary>
         public string SmsCode => Server.State.Otps.Values.Last().Code;
@@ -70,6 +78,10 @@ namespace FenleVik.Tests.App
             Until(() => ViewModel is T vm && (ready == null || ready(vm)));
             return Assert.IsType<T>(ViewModel);
         }
+
+        /// <summary>The objects whose handlers the event <paramref name="name"/> of <paramref name="source"/> holds.</summary>
+        public static object[] Listeners(object source, string name) =>
+            (source.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(source) as Delegate)?.GetInvocationList().Select(d => d.Target).ToArray() ?? new object[0];
 
         /// <summary>Activates the phone with the SMS code the server sent, and lands on the sign-up choice.</summary>
         public void Activate(string number = "612345678")
