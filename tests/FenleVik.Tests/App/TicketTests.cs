@@ -269,10 +269,10 @@ namespace FenleVik.Tests.App
             app.Server.State.Data.Catalog[0].Products.Single(p => p.Id == 3).Name = "Welcome journey";
             app.Server.State.Data.LastModificationDate = DateTime.UtcNow;
             AppSettings.DateTimeDelta = 3600000;
-            Account(app).Cart = null;
+            app.Account.Cart = null;
 
             await timed.ForceAsync();
-            Assert.NotNull(Account(app).Cart);
+            Assert.NotNull(app.Account.Cart);
             Assert.Equal("Welcome journey", (await Mvx.Resolve<IOfferService>().GetProduct(3)).Name);
             Assert.InRange(AppSettings.DateTimeDelta, -1000, 1000);
             Assert.False(SpinWait.SpinUntil(() => wallet.Wallet.UsedTickets.Count == 1, 2000));
