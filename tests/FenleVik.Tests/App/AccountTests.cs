@@ -81,7 +81,7 @@ namespace FenleVik.Tests.App
             await using var app = new AppHost();
             ActivateWithAnAccount(app);
             app.Do("tap LogIn", "set Username ann");
-            Assert.False(((LogInViewModel)AppHost.ViewModel).LogIn.CanExecute());
+            Assert.False(Shown<LogInViewModel>().LogIn.CanExecute());
             Assert.Contains("#LogIn_Error_Label: Wrong username or password.", app.Do("set Password wrong", "tap LogIn", "show"));
             Assert.Contains("#LogIn_Error_Label: Wrong username or password.", app.Do("set Username nobody", "set Password secret12", "tap LogIn", "show"));
             Assert.IsType<LogInViewModel>(AppHost.ViewModel);

@@ -88,6 +88,7 @@ namespace FenleVik.Tests.App
         {
             Do($"set PhoneNumber {number}", "tap Next");
             Do($"set Code {SmsCode}", "tap Next");
+            Shown<FenleVik.Client.Core.ViewModels.User.SignUpAskViewModel>(_ => FenleVik.Core.Helpers.AppSettings.Uuid != null);
         }
 
         public async ValueTask DisposeAsync()
