@@ -131,35 +131,35 @@ namespace FenleVik.Client.Droid {
 			
 			public const int WebView_Webview = 2131230779;
 			
-			public const int nav_view = 2131712000;
+			public const int nav_view = 2131230780;
 			
-			public const int nav_header_name = 2131712001;
+			public const int nav_header_name = 2131230781;
 			
-			public const int nav_header_profile = 2131712002;
+			public const int nav_header_profile = 2131230782;
 			
-			public const int nav_header_tickets = 2131712003;
+			public const int nav_header_tickets = 2131230783;
 			
-			public const int nav_header_cart = 2131712004;
+			public const int nav_header_cart = 2131230784;
 			
-			public const int nav_home = 2131712005;
+			public const int nav_home = 2131230785;
 			
-			public const int nav_tickets = 2131712006;
+			public const int nav_tickets = 2131230786;
 			
-			public const int nav_catalog = 2131712007;
+			public const int nav_catalog = 2131230787;
 			
-			public const int nav_cart = 2131712008;
+			public const int nav_cart = 2131230788;
 			
-			public const int nav_profile = 2131712009;
+			public const int nav_profile = 2131230789;
 			
-			public const int nav_orders = 2131712010;
+			public const int nav_orders = 2131230790;
 			
-			public const int nav_disclaimer = 2131712011;
+			public const int nav_disclaimer = 2131230791;
 			
-			public const int nav_logout = 2131712012;
+			public const int nav_logout = 2131230792;
 			
-			public const int nav_login = 2131712013;
+			public const int nav_login = 2131230793;
 			
-			public const int nav_logout_now = 2131712014;
+			public const int nav_logout_now = 2131230794;
 			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -511,7 +511,7 @@ namespace FenleVik.Client.Droid {
 			
 			public const int WebViewActivity = 2131427468;
 			
-			public const int Logout = 2131712100;
+			public const int Logout = 2131427469;
 			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -565,9 +565,9 @@ namespace FenleVik.Client.Droid {
 			
 			public const int SignUp_PasswordRulesDesc = 2131623941;
 			
-			public const int NavHeader_Tickets = 2131712200;
+			public const int NavHeader_Tickets = 2131623942;
 			
-			public const int NavHeader_Cart = 2131712201;
+			public const int NavHeader_Cart = 2131623943;
 			
 			static Plurals() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1321,7 +1321,7 @@ namespace FenleVik.Client.Droid {
 			
 			public const int error_TicketDeadlinePassed = 2131689842;
 			
-			public const int error_ProductNotYetOnSale = 2131710001;
+			public const int error_ProductNotYetOnSale = 2131689925;
 			
 			public const int Error_TicketExpired = 2131689843;
 			
@@ -1487,12 +1487,12 @@ namespace FenleVik.Client.Droid {
 			
 			public const int WarningCardOverwrite_Message = 2131689924;
 			
-			public const int Menu_LogIn = 2131712300;
+			public const int Menu_LogIn = 2131689926;
 			
-			public const int Menu_LogOutNow = 2131712301;
-			public const int Error_ValidationBeforeStartingDate = 2131715000;
+			public const int Menu_LogOutNow = 2131689927;
+			public const int Error_ValidationBeforeStartingDate = 2131689928;
 			
-			public const int Error_MaxConnectionsAllowed = 2131715001;
+			public const int Error_MaxConnectionsAllowed = 2131689929;
 			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

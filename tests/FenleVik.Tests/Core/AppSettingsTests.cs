@@ -37,6 +37,8 @@ namespace FenleVik.Tests.Core
                 AppSettings.IsPhoneChecked = true;
                 AppSettings.OtpCodeSize = 4;
                 AppSettings.LastDateTimeSync = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+                string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "AppSettings.json");
+                Assert.Equal(UnixFileMode.UserRead | UnixFileMode.UserWrite, System.IO.File.GetUnixFileMode(file));
 
                 NewHome();
                 Assert.True(AppSettings.IsSignUpRequired && AppSettings.Username == null);

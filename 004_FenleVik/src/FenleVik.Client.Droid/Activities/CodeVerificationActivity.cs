@@ -27,6 +27,8 @@ namespace FenleVik.Client.Droid.Activities
     {
         private BindableProgress nextProgress;
         private BindableProgress requestProgress;
+        private IDisposable countryToken;
+        private IDisposable phoneToken;
 
         private TextView phoneNumber;
         private TextView PhoneNumber => phoneNumber ?? (phoneNumber = FindViewById<TextView>(Resource.Id.Code_Phone));
@@ -50,8 +52,8 @@ namespace FenleVik.Client.Droid.Activities
         {
             base.OnCreate(bundle);
 
-            ViewModel.WeakSubscribe(() => ViewModel.Country, (s, e) => UpdatePhoneNumberFormatting());
-            ViewModel.WeakSubscribe(() => ViewModel.Phone, (s, e) => UpdatePhoneNumberFormatting());
+            countryToken = ViewModel.WeakSubscribe(() => ViewModel.Country, (s, e) => UpdatePhoneNumberFormatting());
+            phoneToken = ViewModel.WeakSubscribe(() => ViewModel.Phone, (s, e) => UpdatePhoneNumberFormatting());
 
             UpdatePhoneNumberFormatting();
 

@@ -19,6 +19,9 @@ namespace FenleVik.Client.Droid.Activities.Sale
         protected override int LayoutResource => Resource.Layout.PaymentMean;
         protected override bool IsActionBarButtonEnable => true;
 
+        private IDisposable savedCardExistToken;
+        private IDisposable showWarningToken;
+
         private MvxCommand<PaymentTypeViewModel> selectType;
         private MvxCommand<PaymentTypeViewModel> SelectType => selectType ?? (selectType =
                                                                    new MvxCommand<PaymentTypeViewModel>(SelectTypeImpl));
@@ -35,8 +38,8 @@ namespace FenleVik.Client.Droid.Activities.Sale
 
             ViewModel.Error += OnViewModelError;
 
-            ViewModel.WeakSubscribe(() => ViewModel.DoesSavedCardExist, (s, e) => OnSavedCardExist());
-            ViewModel.WeakSubscribe(() => ViewModel.ShowWarning, (s, e) => ShowWarningMessageDeleteCard());
+            savedCardExistToken = ViewModel.WeakSubscribe(() => ViewModel.DoesSavedCardExist, (s, e) => OnSavedCardExist());
+            showWarningToken = ViewModel.WeakSubscribe(() => ViewModel.ShowWarning, (s, e) => ShowWarningMessageDeleteCard());
 
             var doesSavedCardExistLayout = FindViewById<RelativeLayout>(Resource.Id.SavedCardExist_Layout);
             var doesSaveCardNotExistLayout = FindViewById<RelativeLayout>(Resource.Id.DoesNotSaveCardExist_Layout);

@@ -131,6 +131,9 @@ namespace FenleVik.Core.Helpers
         {
             Directory.CreateDirectory(Path.GetDirectoryName(loadedPath));
             System.IO.File.WriteAllText(loadedPath, values.ToString());
+            // The file holds the password and the private key's passphrase: readable by the app's own user alone, as the app's storage is on the phone.
+            if (!OperatingSystem.IsWindows())
+                System.IO.File.SetUnixFileMode(loadedPath, UnixFileMode.UserRead | UnixFileMode.UserWrite);
         }
     }
 }

@@ -18,6 +18,8 @@ namespace FenleVik.Client.Droid.Activities.Customer
     {
         private TextView errorTextView;
         private CardView errorLayout;
+        private IDisposable sucessToken;
+        private IDisposable showLoadingBarToken;
 
         protected override int LayoutResource => Resource.Layout.ResetPasswordActivity;
         protected override bool IsActionBarButtonEnable => true;
@@ -43,8 +45,8 @@ namespace FenleVik.Client.Droid.Activities.Customer
             base.OnCreate(savedInstanceState);
 
             ViewModel.Error += OnViewModelError;
-            ViewModel.WeakSubscribe(() => ViewModel.ResetPasswordSucess, (s, e) => ShowSucessMessage());
-            ViewModel.WeakSubscribe(() => ViewModel.ShowLoadingBar, (s, e) => ShowLoadingBar());
+            sucessToken = ViewModel.WeakSubscribe(() => ViewModel.ResetPasswordSucess, (s, e) => ShowSucessMessage());
+            showLoadingBarToken = ViewModel.WeakSubscribe(() => ViewModel.ShowLoadingBar, (s, e) => ShowLoadingBar());
         }
 
         public override void OnBackPressed()

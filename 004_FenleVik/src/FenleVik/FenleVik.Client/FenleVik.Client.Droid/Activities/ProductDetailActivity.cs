@@ -1,3 +1,4 @@
+using System;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
@@ -13,6 +14,8 @@ namespace FenleVik.Client.Droid.Activities
         ScreenOrientation = ScreenOrientation.Portrait)]
     public class ProductDetailActivity : ActivityBase<ProductDetailViewModel>
     {
+        private IDisposable productToken;
+
         protected override bool IsActionBarButtonEnable => true;
 
         protected override int LayoutResource
@@ -29,7 +32,7 @@ namespace FenleVik.Client.Droid.Activities
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            ViewModel.WeakSubscribe(() => ViewModel.Product, (sender, e) => OnProductChanged());
+            productToken = ViewModel.WeakSubscribe(() => ViewModel.Product, (sender, e) => OnProductChanged());
         }
 
         private void OnProductChanged()

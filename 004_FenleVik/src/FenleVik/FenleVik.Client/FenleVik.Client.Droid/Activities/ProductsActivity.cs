@@ -1,3 +1,4 @@
+using System;
 using System.Linq.Expressions;
 using Android.App;
 using Android.Content.PM;
@@ -15,6 +16,8 @@ namespace FenleVik.Client.Droid.Activities
         ScreenOrientation = ScreenOrientation.Portrait)]
     public class ProductsActivity : ActivityBase<ProductsViewModel>
     {
+        private IDisposable categoryNameToken;
+
         protected override bool IsActionBarButtonEnable => true;
 
         protected override int LayoutResource
@@ -31,7 +34,7 @@ namespace FenleVik.Client.Droid.Activities
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            ViewModel.WeakSubscribe(() => ViewModel.CategoryName, (sender, e) => OnCategoryNameChanged());
+            categoryNameToken = ViewModel.WeakSubscribe(() => ViewModel.CategoryName, (sender, e) => OnCategoryNameChanged());
         }
 
         private void OnCategoryNameChanged()

@@ -26,6 +26,9 @@ namespace FenleVik.Client.Droid.Activities
     public class SignUpActivity : ActivityBase<SignUpViewModel>
     {
         private BindableProgress progress;
+        private IDisposable signUpErrorToken;
+        private IDisposable signUpInfoErrorToken;
+        private IDisposable showRulesToken;
 
         protected override int LayoutResource => Resource.Layout.SignUp;
 
@@ -44,9 +47,9 @@ namespace FenleVik.Client.Droid.Activities
             base.OnCreate(bundle);
 
             progress = BindableProgress.CreateAutoCancelable<SignUpActivity, SignUpViewModel>(this, ViewModel, x => x.IsBusy);
-            ViewModel.WeakSubscribe(() => ViewModel.SignUpError, (s, e) => ShowErrorMessage());
-            ViewModel.WeakSubscribe(() => ViewModel.SignUpInfoError, (s, e) => ShowFormError());            
-            ViewModel.WeakSubscribe(() => ViewModel.ShowRules, (s, e) => ShowPasswordRules());            
+            signUpErrorToken = ViewModel.WeakSubscribe(() => ViewModel.SignUpError, (s, e) => ShowErrorMessage());
+            signUpInfoErrorToken = ViewModel.WeakSubscribe(() => ViewModel.SignUpInfoError, (s, e) => ShowFormError());            
+            showRulesToken = ViewModel.WeakSubscribe(() => ViewModel.ShowRules, (s, e) => ShowPasswordRules());            
 
             // Birthdate
             FindViewById<LinearLayout>(Resource.Id.signup_layout_birthdate).Click += OnBirthdateClick;

@@ -86,7 +86,7 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
             {
                 OnViewModelError(ErrorType.NotEnoughTokens);
             }
-            catch (FenleVikApiException) { }
+            catch (FenleVikApiException) { OnViewModelError(ErrorType.Unknown); }
             catch (TaskCanceledException) { }
             finally
             {
