@@ -8,7 +8,6 @@ using FenleVik.Data.Cart;
 using FenleVik.Data.Offer;
 using FenleVik.Data.Tickets;
 using SQLite;
-using CatEntry = FenleVik.Data.Offer.CatalogEntry;
 using FenleVik.Data.User;
 
 namespace FenleVik.Data
@@ -155,7 +154,7 @@ namespace FenleVik.Data
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
-                var c = await connection.Table<CatEntry>().Where(e => e.CategoryId == categoryId).ToListAsync().ConfigureAwait(false);
+                var c = await connection.Table<CatalogEntry>().Where(e => e.CategoryId == categoryId).ToListAsync().ConfigureAwait(false);
                 var ids = c.Select(e => e.ProductId).ToList();
 
                 return await connection.Table<Product>().Where(p => ids.Contains(p.Id)).ToListAsync().ConfigureAwait(false);
