@@ -154,8 +154,8 @@ namespace FenleVik.Data
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
-                var c = await connection.Table<CatalogEntry>().Where(e => e.CategoryId == categoryId).ToListAsync().ConfigureAwait(false);
-                var ids = c.Select(e => e.ProductId).ToList();
+                var entries = await connection.Table<CatalogEntry>().Where(e => e.CategoryId == categoryId).ToListAsync().ConfigureAwait(false);
+                var ids = entries.Select(e => e.ProductId).ToList();
 
                 return await connection.Table<Product>().Where(p => ids.Contains(p.Id)).ToListAsync().ConfigureAwait(false);
             }
@@ -165,8 +165,8 @@ namespace FenleVik.Data
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
-                var c = await connection.Table<ProductProfileAssociation>().Where(x => x.ProductId == productId).ToListAsync().ConfigureAwait(false);
-                var ids = c.Select(x => x.ProfileId).ToList();
+                var associations = await connection.Table<ProductProfileAssociation>().Where(x => x.ProductId == productId).ToListAsync().ConfigureAwait(false);
+                var ids = associations.Select(x => x.ProfileId).ToList();
 
                 return await connection.Table<Profile>().Where(p => ids.Contains(p.Id)).ToListAsync().ConfigureAwait(false);
             }
@@ -219,8 +219,8 @@ namespace FenleVik.Data
         {
             using (await Mutex.LockAsync().ConfigureAwait(false))
             {
-                var xp = await connection.Table<CustomerProfile>().Where(x => x.CustomerId == customerId).ToListAsync().ConfigureAwait(false);
-                var ids = xp.Select(x => x.ProfileId).ToList();
+                var customerProfiles = await connection.Table<CustomerProfile>().Where(x => x.CustomerId == customerId).ToListAsync().ConfigureAwait(false);
+                var ids = customerProfiles.Select(x => x.ProfileId).ToList();
 
                 return await connection.Table<Profile>().Where(p => ids.Contains(p.Id)).ToListAsync().ConfigureAwait(false);
             }
