@@ -77,7 +77,7 @@ namespace FenleVik.Client.Droid.Activities
                     new MvxCachingFragmentStatePagerAdapter.FragmentInfo(
                         string.Empty,
                         typeof(TicketDetailsInfoFragment),
-                        (IMvxViewModel)ViewModel.InfoViewModel)
+                        ViewModel.InfoViewModel)
                 };
 
 
@@ -91,12 +91,12 @@ namespace FenleVik.Client.Droid.Activities
                     new MvxCachingFragmentStatePagerAdapter.FragmentInfo(
                         string.Empty,
                         typeof(TicketDetailsInfoFragment),
-                        (IMvxViewModel)ViewModel.InfoViewModel),
+                        ViewModel.InfoViewModel),
 
                     new MvxCachingFragmentStatePagerAdapter.FragmentInfo(
                         string.Empty,
                         typeof(TicketDetailsQrcodeFragment),
-                        (IMvxViewModel)ViewModel.QrcodeViewModel)
+                        ViewModel.QrcodeViewModel)
                 };
 
 

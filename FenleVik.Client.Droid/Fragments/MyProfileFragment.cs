@@ -33,8 +33,6 @@ namespace FenleVik.Client.Droid.Fragments
             base.OnCreate(savedInstanceState);
             View view = base.OnCreateView(inflater, container, savedInstanceState);
 
-            var myProfile = ViewModel;
-
             profileLoadedToken = ViewModel.WeakSubscribe(() => ViewModel.ProfileLoaded, (s, e) => OnCustomerProfileLoaded());
             updateCustomerErrorToken = ViewModel.WeakSubscribe(() => ViewModel.UpdateCustomerError, (s, e) => ShowErrorMessage());
             signUpInfoErrorToken = ViewModel.WeakSubscribe(() => ViewModel.SignUpInfoError, (s, e) => ShowFormError());

@@ -65,7 +65,7 @@ namespace FenleVik.Client.Droid.Fragments
             }
 
             var fragments = ViewModel.Wallet.UsedTickets.Select(
-                vm => new MvxCachingFragmentStatePagerAdapter.FragmentInfo(string.Empty, typeof(UsedTicketFragment), (IMvxViewModel)vm));
+                vm => new MvxCachingFragmentStatePagerAdapter.FragmentInfo(string.Empty, typeof(UsedTicketFragment), vm));
 
             ViewPager.Adapter = new ViewPagerAdapter(Activity, ChildFragmentManager, fragments);
         }

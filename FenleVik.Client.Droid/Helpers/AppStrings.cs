@@ -16,8 +16,7 @@ namespace FenleVik.Client.Droid.Helpers
             var resources = globals.ApplicationContext.Resources;
 
             var id = resources.GetIdentifier(name, "string", globals.ApplicationContext.PackageName);
-            var output = resources.GetString(id);
-            return output;
+            return resources.GetString(id);
         }
     }
 }
