@@ -156,7 +156,7 @@ namespace FenleVik.Client.Droid.Activities
         private void ShowFormError()
         {
             int messageId;
-            var errorMessage = Resources.GetString(Resource.String.NewOrderError_Title);
+            var errorTitle = Resources.GetString(Resource.String.NewOrderError_Title);
             var builder = new Android.App.AlertDialog.Builder(this);
 
             var name = FindViewById<EditText>(Resource.Id.signup_name);
@@ -214,12 +214,12 @@ namespace FenleVik.Client.Droid.Activities
                     password.SetError(Resources.GetString(Resource.String.SignUp_ErrorPasswordRequired), null);
                     messageId = Resource.Plurals.SignUp_PasswordRulesDesc;
 
-                    var confirmationMessage = Resources.GetQuantityString(
+                    var rulesMessage = Resources.GetQuantityString(
                         messageId,
                         AppSettings.CustomerPasswordSize,
                         AppSettings.CustomerPasswordSize);
-                    builder.SetTitle(errorMessage);
-                    builder.SetMessage(confirmationMessage);
+                    builder.SetTitle(errorTitle);
+                    builder.SetMessage(rulesMessage);
                     builder.SetPositiveButton("OK", (s, e) => { });
                     builder.Show();
                     break;
@@ -231,7 +231,7 @@ namespace FenleVik.Client.Droid.Activities
 
                 case SignUpInfoError.TermsAndConditionsShouldBeAccepted:
                     messageId = Resource.String.SignUp_ErrorTermsAndConditionsNotAccepted;
-                    builder.SetTitle(errorMessage);
+                    builder.SetTitle(errorTitle);
                     builder.SetMessage(Resources.GetString(messageId));
                     builder.SetPositiveButton("OK", (s, e) => { });
                     builder.Show();
@@ -239,7 +239,7 @@ namespace FenleVik.Client.Droid.Activities
 
                 case SignUpInfoError.MissingUserName:
                     messageId = Resource.String.SignUp_ErrorMissingUserName;
-                    builder.SetTitle(errorMessage);
+                    builder.SetTitle(errorTitle);
                     builder.SetMessage(Resources.GetString(messageId));
                     builder.SetPositiveButton("OK", (s, e) => { });
                     builder.Show();
@@ -247,7 +247,7 @@ namespace FenleVik.Client.Droid.Activities
 
                 case SignUpInfoError.InvalidBirthDate:
                     messageId = Resource.String.SignUp_ErrorInvalidBirthDate;
-                    builder.SetTitle(errorMessage);
+                    builder.SetTitle(errorTitle);
                     builder.SetMessage(Resources.GetString(messageId));
                     builder.SetPositiveButton("OK", (s, e) => { });
                     builder.Show();
@@ -255,7 +255,7 @@ namespace FenleVik.Client.Droid.Activities
 
                 case SignUpInfoError.PrivacyPolicyShouldBeAccepted:
                     messageId = Resource.String.SignUp_ErrorPrivacyPolicyNotAccepted;
-                    builder.SetTitle(errorMessage);
+                    builder.SetTitle(errorTitle);
                     builder.SetMessage(Resources.GetString(messageId));
                     builder.SetPositiveButton("OK", (s, e) => { });
                     builder.Show();
@@ -266,7 +266,7 @@ namespace FenleVik.Client.Droid.Activities
 
                 default:
                     messageId = Resource.String.APP_GenericError;
-                    builder.SetTitle(errorMessage);
+                    builder.SetTitle(errorTitle);
                     builder.SetMessage(Resources.GetString(messageId));
                     builder.SetPositiveButton("OK", (s, e) => { });
                     builder.Show();
@@ -280,15 +280,15 @@ namespace FenleVik.Client.Droid.Activities
         {
             if (ViewModel.ShowRules)
             {
-                var errorMessage = Resources.GetString(Resource.String.SignUp_PasswordRulesTitle);
-                var confirmationMessage = Resources.GetQuantityString(
+                var title = Resources.GetString(Resource.String.SignUp_PasswordRulesTitle);
+                var rulesMessage = Resources.GetQuantityString(
                     Resource.Plurals.SignUp_PasswordRulesDesc,
                     AppSettings.CustomerPasswordSize,
                     AppSettings.CustomerPasswordSize);
 
                 var builder = new Android.App.AlertDialog.Builder(this);
-                builder.SetTitle(errorMessage);
-                builder.SetMessage(confirmationMessage);
+                builder.SetTitle(title);
+                builder.SetMessage(rulesMessage);
                 builder.SetPositiveButton("OK", (s, e) => { });
                 builder.Show();
 
