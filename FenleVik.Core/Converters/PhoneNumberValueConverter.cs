@@ -38,8 +38,8 @@ namespace FenleVik.Core.Converters
                     }
 
                     stringBuilder.Append(" ");
-                    var o = Enumerable.Reverse(Enumerable.Range(0, (phone.Length / 2)));
-                    foreach (var item in o)
+                    var pairIndexes = Enumerable.Reverse(Enumerable.Range(0, (phone.Length / 2)));
+                    foreach (var item in pairIndexes)
                     {
                         phone.Insert(2 * (item + 1), " ");
                     }
