@@ -68,7 +68,7 @@ namespace FenleVik.Business.Services
     /// <exception cref="InvalidPhoneNumberException">If phone number is not valid.</exception>
     public async Task RequestOtp(string phoneCode, string phoneNumber, CancellationToken cancellationToken = new CancellationToken())
     {
-      string phone = Rip(phoneNumber, phoneCode);
+      string phone = FormatPhone(phoneNumber, phoneCode);
 
       await apiService.FenleVik.Customer.RequestOtp(CrossDeviceInfo.Current.Id, phone, cancellationToken).ConfigureAwait(false);
     }
@@ -88,7 +88,7 @@ namespace FenleVik.Business.Services
     /// <exception cref="OtpAttemptsLimitException">If otp attempts limit is reached. Deny any further attempts. </exception>
     public async Task ValidateOtp(string phoneCode, string phoneNumber, string otp, CancellationToken cancellationToken = new CancellationToken())
     {
-      string phone = Rip(phoneNumber, phoneCode);
+      string phone = FormatPhone(phoneNumber, phoneCode);
 
       ValidateOtpResponse result = await apiService.FenleVik.Customer.ValidateOtp(CrossDeviceInfo.Current.Id, phone, otp, cancellationToken).ConfigureAwait(false);
 
@@ -400,7 +400,7 @@ namespace FenleVik.Business.Services
       await apiService.FenleVik.Customer.DeleteCard(AppSettings.AuthToken, cancellationToken).ConfigureAwait(false);
     }
 
-    private static string Rip(string phoneNumber, string phoneCode = null)
+    private static string FormatPhone(string phoneNumber, string phoneCode = null)
     {
       return (string.IsNullOrEmpty(phoneCode)
                       ? PhoneHelper.Format(phoneNumber)
