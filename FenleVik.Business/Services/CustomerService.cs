@@ -450,8 +450,8 @@ namespace FenleVik.Business.Services
 
       if (customers.Count() > 0)
       {
-        IList<Customer> l = customers as IList<Customer> ?? customers.ToList();
-        foreach (Customer localCustomer in l)
+        IList<Customer> customerList = customers as IList<Customer> ?? customers.ToList();
+        foreach (Customer localCustomer in customerList)
         {
           if (localCustomer.Id == AppSettings.CustomerId)
           {
