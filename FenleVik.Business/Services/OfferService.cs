@@ -213,14 +213,13 @@ namespace FenleVik.Business.Services
     {
       try
       {
-        DateTime catalogLastModified = await apiService.FenleVik.Catalog.GetLastModified(AppSettings.AuthToken, cancellationToken).ConfigureAwait(false);
-        this.catalogLastModified = catalogLastModified;
+        catalogLastModified = await apiService.FenleVik.Catalog.GetLastModified(AppSettings.AuthToken, cancellationToken).ConfigureAwait(false);
       }
       catch (FenleVikApiException)
       {
       }
 
-      return this.catalogLastModified > AppSettings.CatalogLastUpdated;
+      return catalogLastModified > AppSettings.CatalogLastUpdated;
     }
 
     private static readonly Logger Log = LogManager.DefaultConfiguration.GetFor<OfferService>();

@@ -188,10 +188,9 @@ namespace FenleVik.Business.Services
 
         public async Task<IEnumerable<PurchaseHistory>> GetLastPurchases(CancellationToken cancellationToken = default(CancellationToken))
         {
-            var orders = (await db.GetAll<PurchaseHistory>(cancellationToken).ConfigureAwait(false))
+            return (await db.GetAll<PurchaseHistory>(cancellationToken).ConfigureAwait(false))
                 .GroupBy(x => new { x.ProductId, x.ProfileId }, (k, g) => g.OrderByDescending(y => y.Date).FirstOrDefault())
                 .ToList();
-            return orders;
         }
 
         #endregion
