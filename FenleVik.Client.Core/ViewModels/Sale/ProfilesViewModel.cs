@@ -12,7 +12,7 @@ namespace FenleVik.Client.Core.ViewModels.Sale
     {
         private readonly IOfferService offerService;
 
-        private MvxCommand<Profile> done;
+        private MvxCommand<Profile> submitProfile;
         private ObservableCollection<Profile> profiles;
 
         public ProfilesViewModel(IOfferService offerService)
@@ -27,7 +27,7 @@ namespace FenleVik.Client.Core.ViewModels.Sale
             private set => SetProperty(ref profiles, value);
         }
 
-        public MvxCommand<Profile> SubmitProfile => done ?? (done =
+        public MvxCommand<Profile> SubmitProfile => submitProfile ?? (submitProfile =
             new MvxCommand<Profile>(SubmitProfileImpl));
 
         protected override bool IsTimedUpdateEnable => true;

@@ -235,8 +235,8 @@ namespace FenleVik.Client.Core.ViewModels.User
 
         public bool checkPasswordValidity(string password)
         {
-            Regex rr = new Regex(@"^[^\s]{" + AppSettings.CustomerPasswordSize + ",}$");
-            Match regexmatch = rr.Match(password);
+            Regex regex = new Regex(@"^[^\s]{" + AppSettings.CustomerPasswordSize + ",}$");
+            Match regexmatch = regex.Match(password);
 
             if (regexmatch.Success)
             {
@@ -273,8 +273,8 @@ namespace FenleVik.Client.Core.ViewModels.User
                 SignUpInfo.Mail = emailaddress;
             }
 
-            Regex rr = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
-            Match regexmatch = rr.Match(emailaddress);
+            Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
+            Match regexmatch = regex.Match(emailaddress);
 
             if (regexmatch.Success)
             {
