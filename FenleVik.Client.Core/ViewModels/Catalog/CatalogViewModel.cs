@@ -123,8 +123,7 @@ namespace FenleVik.Client.Core.ViewModels.Catalog
                 var info = await GetProductInfo(purchase).ConfigureAwait(true);
                 if (Now.DateTime >= info.Product.StartSellingDate && Now.DateTime < info.Product.StopSellingDate)
                 {
-                    LastPurchaseViewModel vm;
-                    vm = new LastPurchaseViewModel(info, saleService);
+                    var vm = new LastPurchaseViewModel(info, saleService);
                     vms.Add(vm);
                 }
             }

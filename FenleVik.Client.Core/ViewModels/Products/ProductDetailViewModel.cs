@@ -59,8 +59,7 @@ namespace FenleVik.Client.Core.ViewModels.Catalog
             }).ConfigureAwait(false);
 
             var product = await offerService.GetProduct(productId).ConfigureAwait(false);
-            var pprofiles = await offerService.GetProfilesFromProduct(productId).ConfigureAwait(false);
-            var profiles = pprofiles.ToList();
+            var profiles = (await offerService.GetProfilesFromProduct(productId).ConfigureAwait(false)).ToList();
             var customerProfile = await GetCustomerProfile().ConfigureAwait(false);
 
             var vms = new List<ProductDetailProfileViewModel>();

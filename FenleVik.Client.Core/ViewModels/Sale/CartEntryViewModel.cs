@@ -81,8 +81,7 @@ namespace FenleVik.Client.Core.ViewModels.Sale
             }
 
 
-            var p = await offerService.GetProduct(cartEntry.ProductId).ConfigureAwait(false);
-            var product = p;
+            var product = await offerService.GetProduct(cartEntry.ProductId).ConfigureAwait(false);
             await InvokeOnMainThreadAsync(() =>
             {
                 Product = product;
@@ -138,8 +137,7 @@ namespace FenleVik.Client.Core.ViewModels.Sale
         }
         private void OtherFareImpl()
         {
-            Action<Profile> result = new Action<Profile>(OnProfilesResult);
-            ShowSubViewModel<ProfilesViewModel, Profile>(result, new Dictionary<string, string> { { "productId", Product.Id.ToString() } });
+            ShowSubViewModel<ProfilesViewModel, Profile>(OnProfilesResult, new Dictionary<string, string> { { "productId", Product.Id.ToString() } });
         }
 
 

@@ -256,8 +256,7 @@ namespace FenleVik.Client.Core.ViewModels.Sale
 
         private async Task GetCustomerCard()
         {
-            Customer customer = null;
-            customer = await customerService.GetCustomer().ConfigureAwait(true);
+            Customer customer = await customerService.GetCustomer().ConfigureAwait(true);
             if (customer == null)
                 return;
 

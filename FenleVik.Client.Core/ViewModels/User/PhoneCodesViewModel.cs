@@ -106,9 +106,8 @@ namespace FenleVik.Client.Core.ViewModels.User
             try
             {
                 //Get collection of countries in seperate thread
-                var result = await Task.Run(async () => (await customerService.GetCountries().ConfigureAwait(false))?
+                countries = await Task.Run(async () => (await customerService.GetCountries().ConfigureAwait(false))?
                         .OrderBy(x => x.Name)).ConfigureAwait(true);
-                countries = result;
             }
             catch (FenleVikApiException e)
             {
