@@ -70,7 +70,7 @@ namespace FenleVik.Client.Core.ViewModels.Base
 
         public async Task<bool> IsConnectionRequired()
         {
-            var listIgnoreDate = new List<Type>
+            var listCheckDate = new List<Type>
             {
                 typeof(TicketDetailsViewModel),
                 typeof(ProductViewModel),
@@ -79,7 +79,7 @@ namespace FenleVik.Client.Core.ViewModels.Base
                 typeof(ValidationViewModel),
                 typeof (CatalogViewModel)
             };
-            if (listIgnoreDate.Contains(GetType()))
+            if (listCheckDate.Contains(GetType()))
             {
                 if (AppSettings.LastDateTimeSync.AddMinutes(AppSettings.MaxOffLine) < Now.DateTime || AppSettings.IsConnectionRequired)
                 {
