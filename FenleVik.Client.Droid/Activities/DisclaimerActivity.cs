@@ -66,7 +66,7 @@ namespace FenleVik.Client.Droid.Activities
 
         private void OnWebClientLoaded(object sender, EventArgs args)
         {
-            if (firstError && (int)Build.VERSION.SdkInt < 23)
+            if (firstError && Build.VERSION.SdkInt < BuildVersionCodes.M)
             {
                 OnWebClientError(sender, args);
                 return;

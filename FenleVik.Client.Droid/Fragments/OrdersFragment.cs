@@ -43,7 +43,7 @@ namespace FenleVik.Client.Droid.Fragments
 
         private async void OnDownloadInvoiceRequest(object sender, Core.Models.InvoiceInfo invoiceInfo)
         {
-            if ((int) Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 await CrossPermissions.Current.RequestPermissionsAsync(Permission.Storage);
             }

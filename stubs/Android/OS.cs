@@ -10,7 +10,7 @@ namespace Android.OS
     {
     }
 
-    public enum BuildVersionCodes { N = 24 }
+    public enum BuildVersionCodes { M = 23, N = 24 }
 
     public static class Build
     {
