@@ -41,9 +41,9 @@ namespace FenleVik.Client.Droid
         private static void SetUpLog()
         {
             // Set log path to external storage (Downloads/FenleVik/Logs)
-            Java.IO.File documents = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads);
+            Java.IO.File downloadsDir = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads);
             FileTarget target = (FileTarget)NLog.LogManager.Configuration.FindTargetByName("file");
-            target.FileName = $"{documents.AbsolutePath}/FenleVik/Logs/{DateTime.Now:yy-MM-dd}.log";
+            target.FileName = $"{downloadsDir.AbsolutePath}/FenleVik/Logs/{DateTime.Now:yy-MM-dd}.log";
         }
 
         [Conditional("METRICS")]

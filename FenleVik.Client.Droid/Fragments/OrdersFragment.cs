@@ -49,9 +49,9 @@ namespace FenleVik.Client.Droid.Fragments
             }
 
             var dm = (DownloadManager) Activity.GetSystemService(Android.Content.Context.DownloadService);
-            var fileName = GetString(Resource.String.nss1_archive);
+            var appName = GetString(Resource.String.nss1_archive);
             var description = GetString(Resource.String.nss1_order_description);
-            Download.Invoice(dm, invoiceInfo.Url, invoiceInfo.InvoiceNumber, fileName, description);
+            Download.Invoice(dm, invoiceInfo.Url, invoiceInfo.InvoiceNumber, appName, description);
         }
     }
 }
