@@ -54,9 +54,7 @@ namespace FenleVik.Business.Services
             httpClient.AcceptJson();
             httpClient.WithUserAgent(GetUserAgent());
 
-            var api = new FenleVikApi(System.Environment.GetEnvironmentVariable("FENLEVIK_API") ?? FenleVikApiBaseAddress, httpClient);
-
-            return api;
+            return new FenleVikApi(System.Environment.GetEnvironmentVariable("FENLEVIK_API") ?? FenleVikApiBaseAddress, httpClient);
         }
     }
 }

@@ -225,8 +225,7 @@ namespace FenleVik.Business.Services
       }
 
       // Cache
-      IEnumerable<Data.Offer.Profile> p = profiles.ToLocal();
-      foreach (Data.Offer.Profile profile in p)
+      foreach (Data.Offer.Profile profile in profiles.ToLocal())
       {
         await db.Save(profile).ConfigureAwait(false);
       }

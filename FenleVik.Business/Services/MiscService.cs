@@ -47,7 +47,7 @@ namespace FenleVik.Business.Services
             }
             catch (FenleVikNetworkException)
             {
-                if (dateSync == DateTime.Parse("01/01/0001 00:00:00"))
+                if (dateSync == DateTime.MinValue)
                 {
                     AppSettings.DateTimeDelta = 1;
                     AppSettings.LastDateTimeSync = dateSync = Now.DateTime;

@@ -31,8 +31,7 @@ namespace FenleVik.Business.Services
             this.apiService = apiService;
             this.offerService = offerService;
 
-            var conn = sqlite.GetConnection();
-            db = new SqliteClient(conn);
+            db = new SqliteClient(sqlite.GetConnection());
         }
 
         public event EventHandler CartUpdated;
