@@ -25,9 +25,7 @@ namespace FenleVik.Core.Helpers
         /// <returns>The operation's result.</returns>
         public static async Task<bool> IsFile(string name)
         {
-            ExistenceCheckResult result = await FileSystem.Current.LocalStorage.CheckExistsAsync(name).ConfigureAwait(false);
-
-            return result == ExistenceCheckResult.FileExists;
+            return await FileSystem.Current.LocalStorage.CheckExistsAsync(name).ConfigureAwait(false) == ExistenceCheckResult.FileExists;
         }
 
         /// <summary>
@@ -37,9 +35,7 @@ namespace FenleVik.Core.Helpers
         /// <returns>The operation's result.</returns>
         public static async Task<bool> IsFolder(string name)
         {
-            ExistenceCheckResult result = await FileSystem.Current.LocalStorage.CheckExistsAsync(name).ConfigureAwait(false);
-
-            return result == ExistenceCheckResult.FolderExists;
+            return await FileSystem.Current.LocalStorage.CheckExistsAsync(name).ConfigureAwait(false) == ExistenceCheckResult.FolderExists;
         }
 
         /// <summary>

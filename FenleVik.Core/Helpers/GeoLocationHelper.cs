@@ -34,7 +34,7 @@ namespace FenleVik.Core.Helpers
                 };
             }
 
-            int timeoutMilliseconds = -1;
+            int timeoutMilliseconds = Timeout.Infinite;
             if (timeout != default(TimeSpan))
             {
                 timeoutMilliseconds = (int)timeout.TotalMilliseconds;

@@ -42,8 +42,7 @@ namespace FenleVik.Core.Helpers
                     Product product = ToLocal(apiProduct);
                     products.Add(product);
 
-                    LocalCatalogEntry localEntry = new LocalCatalogEntry(localEntries.Count + 1, category.Id, product.Id);
-                    localEntries.Add(localEntry);
+                    localEntries.Add(new LocalCatalogEntry(localEntries.Count + 1, category.Id, product.Id));
 
                     foreach (ApiProfile apiProfile in apiProduct.Profiles)
                     {

@@ -71,10 +71,10 @@ namespace FenleVik.Core.Helpers
         public static TimeSpan GetRemainingTime(this Ticket ticket)
         {
             var minDurationFromLastValidation = ticket.GetLastValidationDateWithToken() + ticket.GetMinDuration() - Now.DateTime;
-            var endingDateFromLastValidation = ticket.EndingDate - Now.DateTime;
-            var expirationDate = ticket.ExpirationDate - Now.DateTime;
+            var timeToEndingDate = ticket.EndingDate - Now.DateTime;
+            var timeToExpiration = ticket.ExpirationDate - Now.DateTime;
 
-            return Min(Min(minDurationFromLastValidation, endingDateFromLastValidation), expirationDate);
+            return Min(Min(minDurationFromLastValidation, timeToEndingDate), timeToExpiration);
         }
 
         public static double GetProgress(this Ticket ticket)
