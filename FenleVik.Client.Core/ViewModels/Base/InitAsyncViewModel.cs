@@ -9,8 +9,7 @@ namespace FenleVik.Client.Core.ViewModels.Base
 
         public async Task Init(string param)
         {
-            var newParam = JsonConvert.DeserializeObject<TParam>(param);
-            await Initialize(newParam).ConfigureAwait(false);
+            await Initialize(JsonConvert.DeserializeObject<TParam>(param)).ConfigureAwait(false);
         }
     }
 }

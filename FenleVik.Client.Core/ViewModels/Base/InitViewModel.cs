@@ -8,8 +8,7 @@ namespace FenleVik.Client.Core.ViewModels.Base
 
         public void Init(string param)
         {
-            var newParam = JsonConvert.DeserializeObject<TParam>(param);
-            Initialize(newParam);
+            Initialize(JsonConvert.DeserializeObject<TParam>(param));
         }
     }
 }

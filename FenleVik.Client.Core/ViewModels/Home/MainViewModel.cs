@@ -81,7 +81,7 @@ namespace FenleVik.Client.Core.ViewModels
 
         public async void ShowCatalog()
         {
-            await LoadCategories().ConfigureAwait(true);
+            await ShowCatalogImpl().ConfigureAwait(true);
         }
 
         public void ShowHome()
@@ -206,7 +206,7 @@ namespace FenleVik.Client.Core.ViewModels
             }
         }
 
-        private async Task LoadCategories()
+        private async Task ShowCatalogImpl()
         {
             var categories = (await offerService.GetCategories().ConfigureAwait(false)).ToList();
             int count = categories.Count;

@@ -41,9 +41,9 @@ namespace FenleVik.Client.Core.ViewModels.Catalog
         {
             var customer = await customerService.GetCustomer(true).ConfigureAwait(false);
             var profileId = (await offerService.GetProfilesFromProduct(Product.Id).ConfigureAwait(false)).ToList().Where(x => x.Id == customer?.Profiles?.FirstOrDefault()?.Id).Select(x => x.Id).DefaultIfEmpty(Product.DefaultProfileId).First();
-            var cartSelectedEntries = new CartEntry(Product.Id, profileId, 1);
+            var cartEntry = new CartEntry(Product.Id, profileId, 1);
 
-            await saleService.AddToCart(cartSelectedEntries, this).ConfigureAwait(false);
+            await saleService.AddToCart(cartEntry, this).ConfigureAwait(false);
 
             // If the current view model come from catalog
             // bypass the purchase return option

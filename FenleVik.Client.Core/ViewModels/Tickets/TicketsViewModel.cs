@@ -82,10 +82,8 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
 
         private async Task ShowCatalogImpl()
         {
-            IEnumerable<Category> categories;
+            IEnumerable<Category> categories = await offerService.GetCategories().ConfigureAwait(false);
             IList<Category> cats;
-
-            categories = await offerService.GetCategories().ConfigureAwait(false);
 
             if (categories as IList<Category> != null)
             {

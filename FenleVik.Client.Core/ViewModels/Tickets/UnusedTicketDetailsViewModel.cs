@@ -16,18 +16,15 @@ namespace FenleVik.Client.Core.ViewModels.Tickets
             ProductInfo = productInfo;
             if (Ticket.EndingDate != default(DateTime) && Ticket.Type == Ticket.TicketType.Season)
             {
-                DateToShow = Ticket.EndingDate;
-                DateToShow = DateToShow.ToLocalTime();
+                DateToShow = Ticket.EndingDate.ToLocalTime();
             }
             else if (Ticket.CancellationDate != default(DateTime))
             {
-                DateToShow = Ticket.CancellationDate;
-                DateToShow = DateToShow.ToLocalTime();
+                DateToShow = Ticket.CancellationDate.ToLocalTime();
             }
             else
             {
-                DateToShow = Ticket.ExpirationDate;
-                DateToShow = DateToShow.ToLocalTime();
+                DateToShow = Ticket.ExpirationDate.ToLocalTime();
             }
         }
 

@@ -143,11 +143,9 @@ namespace FenleVik.Client.Core.ViewModels.User
 
             try
             {
-                var result = await Task.Run(async () => await customerService.GetProfiles()
-                                                                             .ConfigureAwait(false))
-                                       .ConfigureAwait(false);
-
-                profiles = result.ToList();
+                profiles = (await Task.Run(async () => await customerService.GetProfiles()
+                                                                            .ConfigureAwait(false))
+                                      .ConfigureAwait(false)).ToList();
             }
             catch (ProfileNotFoundException ex)
             {

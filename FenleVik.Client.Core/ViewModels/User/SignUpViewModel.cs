@@ -183,8 +183,7 @@ namespace FenleVik.Client.Core.ViewModels.User
             IList<Profile> profiles = null;
             try
             {
-                var result = await Task.Run(async () => await customerService.GetDistantProfiles().ConfigureAwait(false)).ConfigureAwait(false);
-                profiles = result.ToList();
+                profiles = (await Task.Run(async () => await customerService.GetDistantProfiles().ConfigureAwait(false)).ConfigureAwait(false)).ToList();
                 var defaultProfile = profiles.FirstOrDefault(p => p.DefaultProfile);
                 if (defaultProfile != null)
                 {
