@@ -193,10 +193,10 @@ namespace FenleVik.Tests.App
             {
                 var bitmap = Device.Invoke(() => Device.TopActivity.FindViewById<ImageView>(Resource.Id.imageView1).Bitmap).Result;
                 var source = new RGBLuminanceSource(bitmap.Pixels.Select(p => (byte)(p & 0xFF)).ToArray(), bitmap.Width, bitmap.Height, RGBLuminanceSource.BitmapFormat.Gray8);
-                return new QRCodeReader().decode(new BinaryBitmap(new HybridBinarizer(source))).Text;
+                return new QRCodeReader().decode(new BinaryBitmap(new HybridBinarizer(source)))?.Text;
             }
-            Assert.True(SpinWait.SpinUntil(() => Device.Invoke(() => Device.TopActivity.FindViewById<ImageView>(Resource.Id.imageView1).Bitmap != null).Result, 15000));
-            Assert.Equal(content, Drawn());
+            Assert.True(SpinWait.SpinUntil(() => Device.Invoke(() => Device.TopActivity.FindViewById<ImageView>(Resource.Id.imageView1).Bitmap != null).Result
+                && Drawn() == details.QrcodeViewModel.QrCodeContent, 15000));
 
             Assert.True(SpinWait.SpinUntil(() => details.Ticket != details.QrcodeViewModel.Ticket, 5000));
             string Connection() => ServerTicket(app).Validations.Skip(1).SingleOrDefault()?.DeviceValidationDate.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
